@@ -1,0 +1,30 @@
+namespace syreMex._3DUtils
+{
+    partial class VertexRotationEditControl
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        private void InitializeComponent()
+        {
+            components = new System.ComponentModel.Container();
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+        }
+
+        #endregion
+
+        private DoubleRadianEditControl x;
+        private DoubleRadianEditControl y;
+        private DoubleRadianEditControl z;
+    }
+}

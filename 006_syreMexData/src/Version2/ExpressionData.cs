@@ -1,0 +1,32 @@
+using System;
+using syreMex.Plugin.Cores;
+using syreMex.Plugin.Material;
+using syreMex.Plugin.Material.GDI;
+using syreMex.Plugin.Material.Ex2D;
+using syreMex.Plugin.Utils;
+
+namespace syreMex.Data.Version2
+{
+    [Serializable()]
+    public class ExpressionData
+    {
+        public string Main = "";
+        public string Method = "";
+        public string UsingNamespace = "";
+        public string Reference = "";
+
+
+
+        public ExpressionData(string main, string method,string usename, string reference)
+        {
+            Main = main;
+            Method = method;
+            UsingNamespace = usename;
+            Reference = reference;
+        } 
+        public static explicit operator syreMex.Data.ExpressionData(ExpressionData data)
+        {
+            return new syreMex.Data.ExpressionData(data.Main, data.Method, data.UsingNamespace, data.Reference, !string.IsNullOrEmpty(data.Method) || !string.IsNullOrEmpty(data.Reference) || !string.IsNullOrEmpty(data.UsingNamespace));
+        }
+    }
+}

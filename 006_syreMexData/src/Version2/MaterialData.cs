@@ -1,0 +1,29 @@
+using System;
+using syreMex.Plugin.Cores;
+using syreMex.Plugin.Material;
+using syreMex.Plugin.Material.GDI;
+using syreMex.Plugin.Material.Ex2D;
+
+namespace syreMex.Data.Version2
+{
+    [Serializable()]
+    public class MaterialData
+    {
+        public int Parent = -1;
+
+        public bool EnableExpression;
+        public ExpressionData Expression;
+
+        public static explicit operator syreMex.Data.MaterialData(MaterialData data)
+        {
+            syreMex.Data.MaterialData output = new syreMex.Data.MaterialData();
+
+
+            output.Parent = data.Parent;
+            output.EnableExpression = data.EnableExpression;
+            output.Expression = (syreMex.Data.ExpressionData)data.Expression;
+            return output;
+        }
+
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using syreMex.Plugin.Cores;
+using syreMex.Plugin.Material;
+using syreMex.Plugin.Material.GDI;
+using syreMex.Plugin.Material.Ex2D;
+using syreMex.Plugin.Material.OpenGL;
+using syreMex.Plugin.Material.Audio;
+using syreMex.Plugin.Utils;
+using syreMex.Plugin;
+using System.Runtime.Serialization.Formatters.Binary;
+
+namespace syreMex.Data.Version2
+{
+    [Serializable()]
+    public class TimeLineData
+    {
+        public string ParentFilename = "";
+        public string ParentPluginName = "";
+        public string Filename = "";
+        public string PluginName = "";
+        public string TimelineName = "";
+
+        public MaterialData Material;
+        public EffectData[] Effects;
+        public FrameInterpolation Interpolation;
+        public long InputCode;
+
+        public int MediaPosition;
+        public int StartPosition;
+        public int EndPosition;
+
+        public int Duration;
+
+        public int Turn;
+        public int TimelineCode;
+
+        public bool Enable = true;
+        public bool Reverse;
+        public bool Shy;
+
+        public static explicit operator syreMex.Data.TimeLineData(TimeLineData data)
+        {
+            syreMex.Data.TimeLineData output = new syreMex.Data.TimeLineData();
+
+            output.SpecialData = new Dictionary<string, object>();
+
+            if (data.Material is GDIMaterialData)
+            {
+                output.Material = (syreMex.Data.GDIMaterialData)(GDIMaterialData)data.Material;
+            }
+            else if (data.Material is GDICompositionMaterialData)
+            {
+                output.Material = (syreMex.Data.GDICompositionMaterialData)(GDICompositionMaterialData)data.Material;
+            }
+            else if (data.Material is Ex2DMaterialData)
+            {
+                output.Material = (syreMex.Data.Ex2DMaterialData)(Ex2DMaterialData)data.Material;
+            }
+            else if (data.Material is Ex2DCompositionMaterialData)
+            {
+                output.Material = (syreMex.Data.Ex2DCompositionMaterialData)(Ex2DCompositionMaterialData)data.Material;
+            }
+            else if (data.Material is OpenGLMaterialData)
+            {
+                output.Material = (syreMex.Data.OpenGLMaterialData)(OpenGLMaterialData)data.Material;
+            }
+            else if (data.Material is OpenGLCompositionMaterialData)
+            {
+                output.Material = (syreMex.Data.OpenGLCompositionMaterialData)(OpenGLCompositionMaterialData)data.Material;
+            }
+            else if (data.Material is OpenGLCameraMaterialData)
+            {
+                output.Material = (syreMex.Data.OpenGLCameraMaterialData)(OpenGLCameraMaterialData)data.Material;
+            }
+            else
+            {
+                output.Material = (syreMex.Data.AudioMaterialData)(AudioMaterialData)data.Material;
+            }
+
+            syreMex.Data.EffectData[] Effects = new syreMex.Data.EffectData[data.Effects.Length];
+            for (int i = 0; i < Effects.Length; i++)
+            {
+                Effects[i] = (syreMex.Data.EffectData)data.Effects[i];
+            }
+            output.Effects = Effects;
+            output.Interpolation = (syreMex.Data.FrameInterpolation)data.Interpolation;
+
+            output.ParentFilename = data.ParentFilename;
+            output.ParentPluginName = data.ParentPluginName;
+
+            output.Filename = data.Filename;
+            output.PluginName = data.PluginName;
+            output.TimelineName = data.TimelineName;
+
+            output.InputCode = data.InputCode;
+            output.MediaPosition = data.MediaPosition;
+            output.StartPosition = data.StartPosition;
+            output.EndPosition = data.EndPosition;
+            output.Duration = data.Duration;
+            output.Turn = data.Turn;
+            output.TimelineCode = data.TimelineCode;
+            output.Enable = data.Enable;
+            output.Reverse = data.Reverse;
+            output.Shy = data.Shy;
+
+
+
+
+
+
+            return output;
+        }
+    }
+}
