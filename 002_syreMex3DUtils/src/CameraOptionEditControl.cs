@@ -86,7 +86,7 @@ namespace syreMex._3DUtils
             KeyFrame k = new KeyFrame();
             k.Frame = 0;
             k.Property = new KeyFramesProperty<CameraKeyFrame>(keyFrame);
-            k.Type = KeyFrameType.Constant;
+            k.Type = KeyFrameType.Fixed;
             return new KeyFrame[] { k };
         }
 

@@ -106,7 +106,7 @@ namespace syreMex._3DUtils
                     {
                         // Interpolates from this key toward the next one through CalcParameter.
                         // After the last key, the last value is held.
-                        case KeyFrameType.Liner:
+                        case KeyFrameType.Changeable:
                             {
                                 KeyFrame nFrame = GetNextKeyFrame(frame.Frame);
 
@@ -118,7 +118,7 @@ namespace syreMex._3DUtils
                         // replaced by the endpoint itself, so the first and last segments still
                         // work. The result is clamped because the curve can overshoot its control
                         // values.
-                        case KeyFrameType.CatmullRom:
+                        case KeyFrameType.InterpolationMode2:
                             {
                                 KeyFrame nFrame = GetNextKeyFrame(frame.Frame);
 
@@ -149,7 +149,7 @@ namespace syreMex._3DUtils
                         // segment count (key count minus one), the frame numbers and the values.
                         // With exactly two keys, the Catmull-Rom path is used with duplicated
                         // endpoints. With one key, its value is held.
-                        case KeyFrameType.Spline:
+                        case KeyFrameType.InterpolationMode3:
                             {
                                 KeyFrame[] frames = GetKeyFrames();
                                 double buf;

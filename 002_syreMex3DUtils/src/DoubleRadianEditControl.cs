@@ -121,7 +121,7 @@ namespace syreMex._3DUtils
                 {
                     switch (k.Type)
                     {
-                        case KeyFrameType.Linear:
+                        case KeyFrameType.Changeable:
                             KeyFrame next = GetNextKeyFrame(k.Frame);
                             if (next != null)
                             {
@@ -143,7 +143,7 @@ namespace syreMex._3DUtils
                                 // The last key has no successor, so its value is held.
                                 return new DoubleRadianProperty(this.n, now.Rotate, now.Angle);
                             }
-                        case KeyFrameType.CatmullRom:
+                        case KeyFrameType.InterpolationMode2:
                             KeyFrame nextC = GetNextKeyFrame(k.Frame);
                             if (nextC != null)
                             {
@@ -175,7 +175,7 @@ namespace syreMex._3DUtils
                                 DoubleRadianProperty now = (DoubleRadianProperty)k.Property;
                                 return new DoubleRadianProperty(this.n, now.Rotate, now.Angle);
                             }
-                        case KeyFrameType.Spline:
+                        case KeyFrameType.InterpolationMode3:
                             KeyFrame[] keys = GetKeyFrames();
                             // The spline runs through every key and needs more than two of them.
                             // With exactly two keys the Catmull-Rom path below is used, and with

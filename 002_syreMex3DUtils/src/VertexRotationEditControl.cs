@@ -88,7 +88,7 @@ namespace syreMex._3DUtils
             KeyFrame frame = new KeyFrame();
             frame.Frame = 0;
             frame.Property = framesProp;
-            frame.Type = KeyFrameType.Normal;
+            frame.Type = KeyFrameType.Fixed;
 
             KeyFrame[] fs = { frame };
 

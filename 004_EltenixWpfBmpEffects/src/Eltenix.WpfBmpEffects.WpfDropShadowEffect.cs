@@ -39,7 +39,7 @@ namespace Eltenix.WpfBmpEffects
 
         public MediaType CorrespondingType
         {
-            get { return MediaType.Image | MediaType.MovieEffect; }
+            get { return MediaType.Image | MediaType.Video; }
         }
 
         public IPropertyEditControl[] GetControls()
@@ -47,8 +47,8 @@ namespace Eltenix.WpfBmpEffects
             IPropertyEditControl[] result = new IPropertyEditControl[12];
             result[0] = new BooleanEditControl("有効");
             result[1] = new BooleanEditControl("透明部のRGB値をゼロクリア");
-            result[2] = new SizeFOrPointFEditControl("アンカーポイント", SoPEditType.PointF);
-            result[3] = new SizeFOrPointFEditControl("スケール", SoPEditType.SizeF);
+            result[2] = new SizeFOrPointFEditControl("アンカーポイント", SoPEditType.Point);
+            result[3] = new SizeFOrPointFEditControl("スケール", SoPEditType.Size);
             result[4] = new ReverseEditControl("アンカーマーカー表示");
             result[5] = new ColorEditControl("色");
             result[6] = new SingleEditControl("不透明度");

@@ -36,7 +36,7 @@ namespace Eltenix.WpfBmpEffects
 
         public MediaType CorrespondingType
         {
-            get { return MediaType.Image | MediaType.MovieEffect; }
+            get { return MediaType.Image | MediaType.Video; }
         }
 
         public IPropertyEditControl[] GetControls()

@@ -39,7 +39,7 @@ namespace Eltenix.WpfBmpEffects
 
         public MediaType CorrespondingType
         {
-            get { return MediaType.Image | MediaType.Effect; }
+            get { return MediaType.Image | MediaType.Video; }
         }
 
         public IPropertyEditControl[] GetControls()

@@ -15,7 +15,6 @@ namespace syreMex._2DUtils
 			double ta = a / 255.0;
 			double ba = back[index + 3] / 255.0;
 			double oa = ta + ba * (1 - ta);
-			if(oa <= 0) return;
 			byte[] top = { b, g, r };
 			for(int c = 0; c < 3; c++)
 			{

@@ -54,6 +54,23 @@ namespace syreMex.Data
 				projectData.Inputs = Inputs;
 				projectData.ProjectSetting = (global::syreMex.Data.ProjectSetting)data.ProjectSetting;
 
+				// 形式1のプロジェクトは1つの合成動画として読み込みます。
+				global::syreMex.Data.ProjectSetting setting = projectData.ProjectSetting;
+				global::syreMex.Data.CompositionData composition = new global::syreMex.Data.CompositionData();
+				composition.Timelines = Timelines;
+				composition.Setting = new global::syreMex.Data.CompositionSetting();
+				composition.Setting.Renderer = setting.Renderer;
+				composition.Setting.CompositionSize = setting.ProjectSize;
+				composition.Setting.CompositionName = setting.ProjectName;
+				composition.Setting.Length = (int)Math.Round(setting.Time * setting.FrameRate, 0, MidpointRounding.ToEven);
+				composition.Setting.CompositionCode = setting.ProjectCode;
+				composition.Setting.FrameRate = setting.FrameRate;
+				composition.Setting.RendererSetting = setting.RendererSetting;
+				projectData.Compositions = new global::syreMex.Data.CompositionData[] { composition };
+				projectData.ProjectName = setting.ProjectName;
+				projectData.ProjectPath = setting.ProjectPath;
+				projectData.ProjectCode = setting.ProjectCode;
+
 				return projectData;
 			}
 		}
@@ -81,6 +98,7 @@ namespace syreMex.Data
 			public static explicit operator global::syreMex.Data.TimeLineData(TimeLineData data)
 			{
 				global::syreMex.Data.TimeLineData timeLineData = new global::syreMex.Data.TimeLineData();
+				timeLineData.SpecialData = new Dictionary<string, object>();
 
 				if (data.Material is GDIMaterialData)
 					timeLineData.Material = (global::syreMex.Data.GDIMaterialData)(GDIMaterialData)data.Material;
@@ -134,7 +152,7 @@ namespace syreMex.Data
 				global::syreMex.Data.EffectData effectData = new global::syreMex.Data.EffectData();
 				effectData.EffectName = data.EffectName;
 				effectData.Enable = data.Enable;
-				effectData.Propertys = data.Propertys;
+				effectData.Property = data.Propertys;
 				effectData.Turn = data.Turn;
 				effectData.EffectCode = data.EffectCode;
 				effectData.Expression = (global::syreMex.Data.ExpressionData)data.Expression;
@@ -154,6 +172,7 @@ namespace syreMex.Data
 				global::syreMex.Data.InputData inputData = new global::syreMex.Data.InputData();
 				inputData.Filename = data.Filename;
 				inputData.PluginName = data.PluginName;
+				inputData.ChildrenData = new List<global::syreMex.Data.InputChildData>();
 
 				return inputData;
 			}

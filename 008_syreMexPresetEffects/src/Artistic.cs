@@ -43,7 +43,7 @@ namespace syreMex.PresetEffects {
         /// 対応する拡張子を返します。
         /// </summary>
         public MediaType CorrespondingType {
-            get { return MediaType.Multi; }
+            get { return MediaType.VideoImage; }
         }
 
         #region Public Method

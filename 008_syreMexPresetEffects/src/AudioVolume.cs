@@ -2,10 +2,8 @@ using System;
 using syreMex.History;
 using syreMex.Plugin;
 using syreMex.Plugin.Controls;
-using syreMex.Plugin.Dialogs;
 using syreMex.Plugin.Interface;
 using syreMex.Plugin.Property;
-using syreMex.Plugin.Draw;
 using syreMex.Plugin.Utils;
 
 namespace syreMex.PresetEffects {
@@ -62,6 +60,14 @@ namespace syreMex.PresetEffects {
 			Buffer.BlockCopy(buf, 0, audio, 0, audio.Length);
 			
 			return audio;
+		}
+
+		public KeyFrame[] GetPresetProperty(int index, string propertyName) {
+			throw new NotSupportedException();
+		}
+
+		public System.Drawing.Bitmap ProcessingImage(System.Drawing.Bitmap image, IEffectProperty[] property) {
+			throw new NotSupportedException();
 		}
 
 		public void Dispose() {}

@@ -23,7 +23,7 @@ namespace syreMex.PresetEffects
 
         public MediaType CorrespondingType
         {
-            get { return MediaType.ImageAndAudioFilter; }
+            get { return MediaType.All; }
         }
 
         public bool PresetProperty

@@ -715,5 +715,74 @@ namespace syreMex.PresetEffects
             back.UnlockBits(bmpData);
             return back;
         }
+
+        private static readonly Func<Bitmap, Bitmap, float, Bitmap>[] modes =
+        {
+            Normal, Add, Subtract, Multiply, Screen, Overlay, HardLight, SoftLight, VividLight, LinearLight,
+            PinLight, ColorDodge, LinearDodge, ColorBurn, LinearBurn, Darken, Lighten, Difference, Exclusion
+        };
+
+        /// <summary>
+        /// 番号で指定したモードで合成します。0～18はブレンドエフェクトの一覧の順(通常～除外)、
+        /// 19～22は色相・彩度・カラー・明度です。
+        /// -1は色とアルファを不透明度で重み付けして足し合わせます(タイムワープが不透明度 1-t と t で
+        /// 描いた前後のフレームを1枚に戻すのに使います)。
+        /// </summary>
+        public static Bitmap Blend(Bitmap back, Bitmap top, int mode, float blend)
+        {
+            if (mode >= 0 && mode < modes.Length)
+                return modes[mode](back, top, blend);
+            return PixelBlend(back, top, mode, blend, false);
+        }
+
+        /// <summary>
+        /// <see cref="Blend"/>の-1と19～22です。<see cref="BitmapBlendMT"/>からも使います。
+        /// </summary>
+        internal static Bitmap PixelBlend(Bitmap back, Bitmap top, int mode, float blend, bool multiThread)
+        {
+            double b = blend / 100.0;
+            int mw = Math.Min(back.Width, top.Width), mh = Math.Min(back.Height, top.Height);
+
+            int bwidth = back.Width, twidth = top.Width;
+
+            byte[] tbuf = new byte[top.Width * top.Height * 4];
+
+            var bmpData = top.LockBits(new Rectangle(new Point(0, 0), top.Size), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            Marshal.Copy(bmpData.Scan0, tbuf, 0, tbuf.Length);
+            top.UnlockBits(bmpData);
+
+            return Util.ProcessPixels(back, (bbuf, work) =>
+            {
+                Util.For(mh, multiThread, y =>
+                {
+                    for (int x = 0; x < mw; x++)
+                    {
+                        int bi = (y * bwidth + x) * 4;
+                        int ti = (y * twidth + x) * 4;
+                        if (mode == -1)
+                        {
+                            double ba = bbuf[bi + 3], ta = tbuf[ti + 3] * b, sum = ba + ta;
+                            if (sum > 0)
+                                for (int c = 0; c < 3; c++)
+                                    bbuf[bi + c] = Util.RoundToEven((float)((bbuf[bi + c] * ba + tbuf[ti + c] * ta) / sum));
+                            bbuf[bi + 3] = Util.RoundToEven((float)sum);
+                        }
+                        else
+                        {
+                            _2DUtils.HLS hb = new _2DUtils.HLS(bbuf[bi + 2], bbuf[bi + 1], bbuf[bi]);
+                            _2DUtils.HLS ht = new _2DUtils.HLS(tbuf[ti + 2], tbuf[ti + 1], tbuf[ti]);
+                            if (mode == 19 || mode == 21) hb.H = ht.H;//色相、カラー
+                            if (mode == 20 || mode == 21) hb.S = ht.S;//彩度、カラー
+                            if (mode == 22) hb.L = ht.L;//明度
+                            Color rgb = hb.ToRgb();
+                            bbuf[bi] = (byte)(bbuf[bi] + (rgb.B - bbuf[bi]) * b);
+                            bbuf[bi + 1] = (byte)(bbuf[bi + 1] + (rgb.G - bbuf[bi + 1]) * b);
+                            bbuf[bi + 2] = (byte)(bbuf[bi + 2] + (rgb.R - bbuf[bi + 2]) * b);
+                        }
+                    }
+                });
+                return bbuf;
+            });
+        }
     }
 }

@@ -789,5 +789,21 @@ namespace syreMex.PresetEffects
 
             return back;
         }
+
+        private static readonly Func<Bitmap, Bitmap, float, Bitmap>[] modes =
+        {
+            Normal, Add, Subtract, Multiply, Screen, Overlay, HardLight, SoftLight, VividLight, LinearLight,
+            PinLight, ColorDodge, LinearDodge, ColorBurn, LinearBurn, Darken, Lighten, Difference, Exclusion
+        };
+
+        /// <summary>
+        /// <see cref="BitmapBlend.Blend"/>の並列版です。モードの番号も同じです。
+        /// </summary>
+        public static Bitmap Blend(Bitmap back, Bitmap top, int mode, float blend)
+        {
+            if (mode >= 0 && mode < modes.Length)
+                return modes[mode](back, top, blend);
+            return BitmapBlend.PixelBlend(back, top, mode, blend, true);
+        }
     }
 }

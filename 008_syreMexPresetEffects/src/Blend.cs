@@ -12,7 +12,6 @@ using syreMex.Plugin.Controls;
 using syreMex.Plugin.Property;
 using syreMex.Plugin.Utils;
 using System.Drawing;
-using syreMex.Plugin.Clipboard;
 
 namespace syreMex.PresetEffects
 {

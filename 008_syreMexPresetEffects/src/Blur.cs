@@ -122,9 +122,9 @@ namespace syreMex.PresetEffects
             return image;
         }
 
-        public static Bitmap GaussianBlur(Bitmap image, int zone, int quality)
+        public static Bitmap GaussianBlur(Bitmap image, float zone, int quality)
         {
-            int val = zone;
+            int val = (int)Math.Ceiling(zone);
             var kernel = new double[val + 1];
             for (int i = 0; i <= val; i++)
             {
@@ -224,9 +224,9 @@ namespace syreMex.PresetEffects
             return image;
         }
 
-        public static Bitmap ChannelGaussianBlur(Bitmap image, int zone, int channel)
+        public static Bitmap ChannelGaussianBlur(Bitmap image, float zone, int channel)
         {
-            int val = zone;
+            int val = (int)Math.Ceiling(zone);
             var kernel = new double[val + 1];
             for (int i = 0; i <= val; i++)
             {
@@ -441,6 +441,134 @@ namespace syreMex.PresetEffects
             image.UnlockBits(imageData);
 
             return image;
+        }
+
+        public static Bitmap NormalBlur(Bitmap image, float zone)
+        {
+            return NormalBlur(image, (int)Math.Ceiling(zone));
+        }
+
+        /// <summary>
+        /// 輪郭を残すぼかし(バイラテラルフィルタ)です。
+        /// rangeは距離の、contourは色の差の標準偏差で、範囲はrangeの切り上げまでです。
+        /// </summary>
+        public static Bitmap BilateralBlur(Bitmap image, float range, float contour)
+        {
+            return BilateralBlur(image, range, contour, false);
+        }
+
+        internal static Bitmap BilateralBlur(Bitmap image, float range, float contour, bool multiThread)
+        {
+            int w = image.Width, h = image.Height;
+            int zone = (int)Math.Ceiling(range);
+            var space = new double[zone + 1, zone + 1];
+            for (int dy = 0; dy <= zone; dy++)
+                for (int dx = 0; dx <= zone; dx++)
+                    space[dy, dx] = Math.Exp(-(dx * dx + dy * dy) / (2d * range * range));
+            // 色の差(BGRの距離の2乗)ごとの重み
+            var color = new double[3 * 255 * 255 + 1];
+            for (int i = 0; i < color.Length; i++)
+                color[i] = Math.Exp(-i / (2d * contour * contour));
+
+            return Util.ProcessPixels(image, (src, dst) =>
+            {
+                Util.For(h, multiThread, y =>
+                {
+                    for (int x = 0; x < w; x++)
+                    {
+                        int c = (y * w + x) * 4;
+                        double sw = 0, sa = 0, sb = 0, sg = 0, sr = 0;
+                        for (int yy = Math.Max(y - zone, 0); yy <= Math.Min(y + zone, h - 1); yy++)
+                        {
+                            for (int xx = Math.Max(x - zone, 0); xx <= Math.Min(x + zone, w - 1); xx++)
+                            {
+                                int i = (yy * w + xx) * 4;
+                                int db = src[i] - src[c], dg = src[i + 1] - src[c + 1], dr = src[i + 2] - src[c + 2];
+                                double wt = space[Math.Abs(yy - y), Math.Abs(xx - x)] * color[db * db + dg * dg + dr * dr];
+                                double a = src[i + 3] * wt;
+                                sb += src[i] * a;
+                                sg += src[i + 1] * a;
+                                sr += src[i + 2] * a;
+                                sa += a;
+                                sw += wt;
+                            }
+                        }
+                        if (sa > 0)
+                        {
+                            dst[c] = (byte)(sb / sa);
+                            dst[c + 1] = (byte)(sg / sa);
+                            dst[c + 2] = (byte)(sr / sa);
+                            dst[c + 3] = (byte)(sa / sw);
+                        }
+                    }
+                });
+                return dst;
+            });
+        }
+
+        /// <summary>
+        /// ピンぼけです。sizeは絞りの半径、shapeは0で円形、1～4で三角形～六角形(頂点が上)。
+        /// 各画素は basis^輝度 の重みで広がるので、明るい部分ほど絞りの形が目立ちます。
+        /// </summary>
+        public static Bitmap OutOfFocus(Bitmap image, int size, int shape, double basis)
+        {
+            return OutOfFocus(image, size, shape, basis, false);
+        }
+
+        internal static Bitmap OutOfFocus(Bitmap image, int size, int shape, double basis, bool multiThread)
+        {
+            int w = image.Width, h = image.Height;
+            // 絞りの内側にある位置。多角形は中心から見た方向ごとに辺までの距離と比べる
+            var aperture = new System.Collections.Generic.List<Point>();
+            double segment = 2 * Math.PI / (shape + 2);
+            double apothem = size * Math.Cos(segment / 2);
+            for (int dy = -size; dy <= size; dy++)
+            {
+                for (int dx = -size; dx <= size; dx++)
+                {
+                    double d = Math.Sqrt(dx * dx + dy * dy);
+                    double angle = Math.Atan2(dy, dx) + Math.PI / 2;
+                    angle -= segment * Math.Floor(angle / segment);
+                    if (shape == 0 ? d <= size : d <= apothem / Math.Cos(angle - segment / 2))
+                        aperture.Add(new Point(dx, dy));
+                }
+            }
+
+            return Util.ProcessPixels(image, (src, dst) =>
+            {
+                var weight = new double[w * h];
+                for (int i = 0; i < weight.Length; i++)
+                    weight[i] = Math.Pow(basis, src[i * 4] * 0.114 + src[i * 4 + 1] * 0.587 + src[i * 4 + 2] * 0.299);
+
+                Util.For(h, multiThread, y =>
+                {
+                    for (int x = 0; x < w; x++)
+                    {
+                        double sw = 0, sa = 0, sb = 0, sg = 0, sr = 0;
+                        foreach (Point p in aperture)
+                        {
+                            int xx = x + p.X, yy = y + p.Y;
+                            if (xx < 0 || xx >= w || yy < 0 || yy >= h) continue;
+                            int j = yy * w + xx, i = j * 4;
+                            double a = src[i + 3] * weight[j];
+                            sb += src[i] * a;
+                            sg += src[i + 1] * a;
+                            sr += src[i + 2] * a;
+                            sa += a;
+                            sw += weight[j];
+                        }
+                        if (sa > 0)
+                        {
+                            int c = (y * w + x) * 4;
+                            dst[c] = (byte)(sb / sa);
+                            dst[c + 1] = (byte)(sg / sa);
+                            dst[c + 2] = (byte)(sr / sa);
+                            dst[c + 3] = (byte)(sa / sw);
+                        }
+                    }
+                });
+                return dst;
+            });
         }
     }
 }

@@ -29,8 +29,7 @@ namespace syreMex.PresetEffects
         public Plugin.Utils.MediaType CorrespondingType
         {
             get { return Plugin.Utils.MediaType.Image |
-                        Plugin.Utils.MediaType.Video |
-                        Plugin.Utils.MediaType.Camera; }
+                        Plugin.Utils.MediaType.Video; }
         }
 
         public void Initialize(IHost host, Plugin.Utils.MediaInfo info)

@@ -72,7 +72,7 @@ namespace syreMex.PresetEffects
 
             KeyFrame f = new KeyFrame();
             f.Frame = 0;
-            f.Type = KeyFrameType.Unknown;
+            f.Type = KeyFrameType.Fixed;
             f.Property = new KeyFramesProperty<SelectableMultiDataKeyFrame>(v);
 
             return new[] { f };

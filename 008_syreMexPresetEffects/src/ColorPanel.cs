@@ -25,7 +25,7 @@ namespace syreMex.PresetEffects
 
         public MediaType CorrespondingType
         {
-            get { return MediaType.image | MediaType.video; }
+            get { return MediaType.Image | MediaType.Video; }
         }
 
         public void Initialize(IHost host, MediaInfo info)

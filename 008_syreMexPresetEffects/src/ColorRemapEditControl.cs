@@ -84,7 +84,7 @@ namespace syreMex.PresetEffects
 
             KeyFrame frame = new KeyFrame();
             frame.Frame = 0;
-            frame.Type = KeyFrameType.Param;
+            frame.Type = KeyFrameType.Fixed;
             frame.Property = new syreMex._3DUtils.KeyFramesProperty<SelectableMultiDataKeyFrame>(keyframes);
             return new KeyFrame[] { frame };
         }

@@ -55,7 +55,7 @@ namespace syreMex.PresetEffects
             }
             KeyFrame frame = new KeyFrame();
             frame.Frame = 0;
-            frame.Type = KeyFrameType.Default;
+            frame.Type = KeyFrameType.Fixed;
             frame.Property = new _3DUtils.KeyFramesProperty<MultiDataKeyFrame>(mdkf);
             return new KeyFrame[] { frame };
         }

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using syreMex.Plugin;
 using syreMex.Plugin.Interface;
-using syreMex.Plugin.Encryption;
 using syreMex.Plugin.Controls;
 using syreMex.Plugin.Property;
 using syreMex.Plugin.Utils;

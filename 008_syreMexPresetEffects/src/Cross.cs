@@ -72,7 +72,7 @@ namespace syreMex.PresetEffects
 			return new IEffectProperty[]
 					{
 						new SingleProperty("閾値", 200, 255, 0),
-						new RadianFProperty("角度", TriState.False, 0),
+						new RadianFProperty("角度", 0, 0),
 						new SingleProperty("長さ", 1, 100, 0),
 						new SingleProperty("強さ", 100, 500, 0),
 						new SelectableProperty("ビーム", new string[]{ "クロス", "スノー", "サニー" }, 0),
@@ -896,61 +896,61 @@ namespace syreMex.PresetEffects
 			BlendMethod blend = null;
 			switch (type) {
 				case 0:
-					blend = Blend.Normal;
+					blend = _2DUtils.Blend.Normal;
 					break;
 				case 1:
-					blend = Blend.Add;
+					blend = _2DUtils.Blend.Add;
 					break;
 				case 2:
-					blend = Blend.Subtract;
+					blend = _2DUtils.Blend.Subtract;
 					break;
 				case 3:
-					blend = Blend.Multiply;
+					blend = _2DUtils.Blend.Multiply;
 					break;
 				case 4:
-					blend = Blend.Screen;
+					blend = _2DUtils.Blend.Screen;
 					break;
 				case 5:
-					blend = Blend.Overlay;
+					blend = _2DUtils.Blend.Overlay;
 					break;
 				case 6:
-					blend = Blend.HardLight;
+					blend = _2DUtils.Blend.HardLight;
 					break;
 				case 7:
-					blend = Blend.SoftLight;
+					blend = _2DUtils.Blend.SoftLight;
 					break;
 				case 8:
-					blend = Blend.VividLight;
+					blend = _2DUtils.Blend.VividLight;
 					break;
 				case 9:
-					blend = Blend.LinearLight;
+					blend = _2DUtils.Blend.LinearLight;
 					break;
 				case 10:
-					blend = Blend.PinLight;
+					blend = _2DUtils.Blend.PinLight;
 					break;
 				case 11:
-					blend = Blend.ColorDodge;
+					blend = _2DUtils.Blend.ColorDodge;
 					break;
 				case 12:
-					blend = Blend.LinearDodge;
+					blend = _2DUtils.Blend.LinearDodge;
 					break;
 				case 13:
-					blend = Blend.ColorBurn;
+					blend = _2DUtils.Blend.ColorBurn;
 					break;
 				case 14:
-					blend = Blend.LinearBurn;
+					blend = _2DUtils.Blend.LinearBurn;
 					break;
 				case 15:
-					blend = Blend.Darken;
+					blend = _2DUtils.Blend.Darken;
 					break;
 				case 16:
-					blend = Blend.Lighten;
+					blend = _2DUtils.Blend.Lighten;
 					break;
 				case 17:
-					blend = Blend.Difference;
+					blend = _2DUtils.Blend.Difference;
 					break;
 				case 18:
-					blend = Blend.Exclusion;
+					blend = _2DUtils.Blend.Exclusion;
 					break;
 			}
 			if (points == null) {
@@ -962,7 +962,7 @@ namespace syreMex.PresetEffects
 							blend(back, top[pixel + 2], top[pixel + 1], top[pixel], top[pixel + 3], pixel);
 						} else {
 							//ブレンド処理(透明部分)
-							Blend.Replace(back, top[pixel + 2], top[pixel + 1], top[pixel], top[pixel + 3], pixel);
+							_2DUtils.Blend.Replace(back, top[pixel + 2], top[pixel + 1], top[pixel], top[pixel + 3], pixel);
 						}
 						pixel += 4;
 					}
@@ -975,7 +975,7 @@ namespace syreMex.PresetEffects
 						blend(back, top[i + 2], top[i + 1], top[i], top[i + 3], i);
 					} else {
 						//ブレンド処理(透明部分)
-						Blend.Replace(back, top[i + 2], top[i + 1], top[i], top[i + 3], i);
+						_2DUtils.Blend.Replace(back, top[i + 2], top[i + 1], top[i], top[i + 3], i);
 					}
 				});
 			}
@@ -985,61 +985,61 @@ namespace syreMex.PresetEffects
 			BlendMethod blend = null;
 			switch (type) {
 				case 0:
-					blend = Blend.Normal;
+					blend = _2DUtils.Blend.Normal;
 					break;
 				case 1:
-					blend = Blend.Add;
+					blend = _2DUtils.Blend.Add;
 					break;
 				case 2:
-					blend = Blend.Subtract;
+					blend = _2DUtils.Blend.Subtract;
 					break;
 				case 3:
-					blend = Blend.Multiply;
+					blend = _2DUtils.Blend.Multiply;
 					break;
 				case 4:
-					blend = Blend.Screen;
+					blend = _2DUtils.Blend.Screen;
 					break;
 				case 5:
-					blend = Blend.Overlay;
+					blend = _2DUtils.Blend.Overlay;
 					break;
 				case 6:
-					blend = Blend.HardLight;
+					blend = _2DUtils.Blend.HardLight;
 					break;
 				case 7:
-					blend = Blend.SoftLight;
+					blend = _2DUtils.Blend.SoftLight;
 					break;
 				case 8:
-					blend = Blend.VividLight;
+					blend = _2DUtils.Blend.VividLight;
 					break;
 				case 9:
-					blend = Blend.LinearLight;
+					blend = _2DUtils.Blend.LinearLight;
 					break;
 				case 10:
-					blend = Blend.PinLight;
+					blend = _2DUtils.Blend.PinLight;
 					break;
 				case 11:
-					blend = Blend.ColorDodge;
+					blend = _2DUtils.Blend.ColorDodge;
 					break;
 				case 12:
-					blend = Blend.LinearDodge;
+					blend = _2DUtils.Blend.LinearDodge;
 					break;
 				case 13:
-					blend = Blend.ColorBurn;
+					blend = _2DUtils.Blend.ColorBurn;
 					break;
 				case 14:
-					blend = Blend.LinearBurn;
+					blend = _2DUtils.Blend.LinearBurn;
 					break;
 				case 15:
-					blend = Blend.Darken;
+					blend = _2DUtils.Blend.Darken;
 					break;
 				case 16:
-					blend = Blend.Lighten;
+					blend = _2DUtils.Blend.Lighten;
 					break;
 				case 17:
-					blend = Blend.Difference;
+					blend = _2DUtils.Blend.Difference;
 					break;
 				case 18:
-					blend = Blend.Exclusion;
+					blend = _2DUtils.Blend.Exclusion;
 					break;
 			}
 			if (points == null) {
@@ -1052,7 +1052,7 @@ namespace syreMex.PresetEffects
 							blend(back, top[pixel + 2], top[pixel + 1], top[pixel], top[pixel + 3], pixel);
 						} else {
 							//ブレンド処理(透明部分)
-							Blend.Replace(back, top[pixel + 2], top[pixel + 1], top[pixel], top[pixel + 3], pixel);
+							_2DUtils.Blend.Replace(back, top[pixel + 2], top[pixel + 1], top[pixel], top[pixel + 3], pixel);
 						}
 						pixel += 4;
 					}
@@ -1065,7 +1065,7 @@ namespace syreMex.PresetEffects
 						blend(back, top[points[i].DataPoint + 2], top[points[i].DataPoint + 1], top[points[i].DataPoint], top[points[i].DataPoint + 3], points[i].DataPoint);
 					} else {
 						//ブレンド処理(透明部分)
-						Blend.Replace(back, top[points[i].DataPoint + 2], top[points[i].DataPoint + 1], top[points[i].DataPoint], top[points[i].DataPoint + 3], points[i].DataPoint);
+						_2DUtils.Blend.Replace(back, top[points[i].DataPoint + 2], top[points[i].DataPoint + 1], top[points[i].DataPoint], top[points[i].DataPoint + 3], points[i].DataPoint);
 					}
 				}
 			}

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Reflection;
 using syreMex.Plugin;
 using syreMex.Plugin.Interface;
-using syreMex.Plugin.Encryption;
 using syreMex.Plugin.Controls;
 using syreMex.Plugin.Property;
 using syreMex.Plugin.Utils;
@@ -46,7 +45,7 @@ namespace syreMex.PresetEffects
         public IPropertyEditControl[] GetControls()
         {
             return new IPropertyEditControl[] {
-                new SizeFOrPointFEditControl("消失点", SoPEditType.PointF),
+                new SizeFOrPointFEditControl("消失点", SoPEditType.Point),
                 new RadianFEditControl("回転角"),
                 new SingleEditControl("縮小率"),
                 new Int32EditControl("打ち切り回数"),

@@ -43,7 +43,7 @@ namespace syreMex.PresetEffects
 
         public MediaType CorrespondingType
         {
-            get { return MediaType.ImageMedia; }
+            get { return MediaType.VideoImage; }
         }
 
         public bool PresetProperty
@@ -63,7 +63,7 @@ namespace syreMex.PresetEffects
         public IPropertyEditControl[] GetControls()
         {
             return new IPropertyEditControl[] {
-                new SizeFOrPointFEditControl("中心点", SoPEditType.PointF),
+                new SizeFOrPointFEditControl("中心点", SoPEditType.Point),
                 new Int32EditControl("長さ"),
                 new SingleEditControl("振幅"),
                 new RadianFEditControl("方向"),

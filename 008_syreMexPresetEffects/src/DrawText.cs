@@ -11,7 +11,6 @@ using syreMex.Plugin.Property;
 using syreMex.Plugin.Utils;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using syreMex.Plugin.Clipboard;
 using System.Drawing.Imaging;
 
 namespace syreMex.PresetEffects

@@ -2,10 +2,11 @@ using System;
 using syreMex.Plugin.Controls;
 using System.Windows.Forms;
 using syreMex.Plugin.Interface;
+using syreMex.Plugin.Utils;
 
 namespace syreMex.PresetEffects
 {
-    internal class FontEditControl : PropertyEditSkeleton
+    internal class FontEditControl : PropertyEditSkeleton, IPropertyEditControl, IScalingTimeline, ISynchronizeKeyFrame
     {
         private System.ComponentModel.IContainer components = null;
 
@@ -112,7 +113,7 @@ namespace syreMex.PresetEffects
 
             if (pro != null)
             {
-                if (pro.Type == KeyFrameType.分割 && index != pro.Frame)
+                if (pro.Type == KeyFrameType.Changeable && index != pro.Frame)
                 {
                     KeyFrame next = GetNextKeyFrame(pro.Frame);
 

@@ -44,7 +44,7 @@ namespace syreMex.PresetEffects
 
         public MediaType CorrespondingType
         {
-            get { return MediaType.Animation; }
+            get { return MediaType.Video; }
         }
 
         public bool PresetProperty

@@ -5,10 +5,8 @@ using System.Runtime.InteropServices;
 using syreMex.History;
 using syreMex.Plugin;
 using syreMex.Plugin.Controls;
-using syreMex.Plugin.Dialogs;
 using syreMex.Plugin.Interface;
 using syreMex.Plugin.Property;
-using syreMex.Plugin.Draw;
 using syreMex.Plugin.Utils;
 using syreMex.Plugin.Threading;
 using syreMex._3DUtils;
@@ -303,6 +301,14 @@ namespace syreMex.PresetEffects {
 				return ret;
 			}
 			return image;
+		}
+
+		public KeyFrame[] GetPresetProperty(int index, string propertyName) {
+			throw new NotSupportedException();
+		}
+
+		public byte[] ProcessingAudio(byte[] audio, IEffectProperty[] property) {
+			throw new NotSupportedException();
 		}
 
 		public void Dispose() {}

@@ -10,7 +10,6 @@ using syreMex.Plugin.Property;
 using syreMex.Plugin.Utils;
 using System.Drawing;
 using System.Drawing.Imaging;
-using syreMex.Plugin.Clipboard;
 using System.Runtime.InteropServices;
 
 namespace syreMex.PresetEffects

@@ -12,10 +12,7 @@ using syreMex.Plugin ;
 using syreMex.Plugin.Controls;
 using syreMex.Plugin.Interface;
 using syreMex.Plugin.Utils ;
-using syreMex.AEInformation;
 using syreMex.History;
-using syreMex.Utils;
-using syreMex.Utils.CrossBitmap;
 
 namespace syreMex.PresetEffects
 {
@@ -70,7 +67,7 @@ namespace syreMex.PresetEffects
 			if (prev != null) {
 				// A key frame lying exactly at index always holds its own value, even when it is a
 				// Jump.
-				if (prev.Type == KeyFrameType.Jump && index != prev.Frame) {
+				if (prev.Type == KeyFrameType.Changeable && index != prev.Frame) {
 					var next = GetNextKeyFrame(prev.Frame);
 					if (next != null) {//あとがある場合
 						return InterpolateParam(prev,next,index);

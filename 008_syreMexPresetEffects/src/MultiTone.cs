@@ -356,6 +356,15 @@ namespace syreMex.PresetEffects
 			}
 		}
 
+		public KeyFrame[] GetPresetProperty(int index, string propertyName)
+		{
+			throw new System.NotSupportedException();
+		}
+
+		public byte[] ProcessingAudio(byte[] audio, IEffectProperty[] property)
+		{
+			throw new System.NotSupportedException();
+		}
 
 		public void Dispose()
 		{

@@ -7,7 +7,7 @@ namespace syreMex.PresetEffects
 		int sd;
 
 		int[] p = new int[514];
-		float[] g = new float[256 * 3 + 3 + 2 + 1];
+		float[] g = new float[(256 + 256 + 2) * 3];
 
 		public PerlinNoise(int seed)
 		{

@@ -25,7 +25,7 @@ namespace syreMex.PresetEffects
 
         public MediaType CorrespondingType
         {
-            get { return MediaType.image | MediaType.video; }
+            get { return MediaType.Image | MediaType.Video; }
         }
 
         public void Initialize(IHost host, MediaInfo info)
@@ -34,7 +34,7 @@ namespace syreMex.PresetEffects
 
         public IPropertyEditControl[] GetControls()
         {
-            return new IPropertyEditControl[] { new SizeFOrPointFEditControl("ポジション", SoPEditType.PointF) };
+            return new IPropertyEditControl[] { new SizeFOrPointFEditControl("ポジション", SoPEditType.Point) };
         }
 
         public IEffectProperty[] GetDefaultProperty()

@@ -31,7 +31,7 @@ namespace syreMex.PresetEffects
 
         public MediaType CorrespondingType
         {
-            get { return MediaType.ImageAndAudioFilter; }
+            get { return MediaType.All; }
         }
 
         public void Initialize(IHost host, MediaInfo info)

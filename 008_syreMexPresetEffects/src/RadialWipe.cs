@@ -3,10 +3,8 @@ using System.Drawing.Imaging;
 using syreMex.History;
 using syreMex.Plugin;
 using syreMex.Plugin.Controls;
-using syreMex.Plugin.Dialogs;
 using syreMex.Plugin.Interface;
 using syreMex.Plugin.Property;
-using syreMex.Plugin.Draw;
 using syreMex.Plugin.Utils;
 
 namespace syreMex.PresetEffects {
@@ -48,7 +46,7 @@ namespace syreMex.PresetEffects {
 			return new IPropertyEditControl[]{
 				new syreMex.Plugin.Controls.SingleEditControl("変換終了"),
 				new syreMex.Plugin.Controls.RadianFEditControl("開始角度"),
-				new syreMex.Plugin.Controls.SizeFOrPointFEditControl("中心点", syreMex.Plugin.Controls.SoPEditType.PointF),
+				new syreMex.Plugin.Controls.SizeFOrPointFEditControl("中心点", syreMex.Plugin.Controls.SoPEditType.Point),
 				new syreMex.Plugin.Controls.SelectableEditControl("ワイプ"),
 				new syreMex.Plugin.Controls.Int32EditControl("境界をぼかす")
 			};
@@ -123,6 +121,14 @@ namespace syreMex.PresetEffects {
 					else
 						return Masking.Mask(image, blur > 1 ? Blur.ChannelGaussianBlur(over, blur, 0) : over);
 				}
+		}
+
+		public KeyFrame[] GetPresetProperty(int index, string propertyName) {
+			throw new System.NotSupportedException();
+		}
+
+		public byte[] ProcessingAudio(byte[] audio, IEffectProperty[] property) {
+			throw new System.NotSupportedException();
 		}
 
 		public void Dispose() {}

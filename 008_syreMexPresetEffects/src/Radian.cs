@@ -25,7 +25,7 @@ namespace syreMex.PresetEffects {
         }
         public MediaType CorrespondingType {
             get {
-                return MediaType.Image | MediaType.Scene;
+                return MediaType.Image | MediaType.Video;
             }
         }
 

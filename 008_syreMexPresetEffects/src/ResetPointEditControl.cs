@@ -59,7 +59,7 @@ namespace syreMex.PresetEffects
             KeyFrame k = GetKeyFrame(index);
             if (k != null)
             {
-                if (k.Type == KeyFrameType.Disabled)
+                if (k.Type == KeyFrameType.Changeable)
                     return new ResetPointProperty(n, true);
                 else if (k.Frame == index)
                     return new ResetPointProperty(n, true);

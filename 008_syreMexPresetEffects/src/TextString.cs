@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using syreMex.Plugin.Interface;
 using syreMex.Plugin.Property;
 using syreMex.Plugin.Controls;
-using syreMex.Plugin.Controls.Dialog;
 using syreMex.Plugin.Utils;
 
 namespace syreMex.PresetEffects
@@ -29,7 +28,7 @@ namespace syreMex.PresetEffects
 
         public MediaType CorrespondingType
         {
-            get { return MediaType.Image | MediaType.Text; }
+            get { return MediaType.Image; }
         }
 
         public void Initialize(IHost host, MediaInfo info)

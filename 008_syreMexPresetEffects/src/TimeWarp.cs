@@ -25,7 +25,7 @@ namespace syreMex.PresetEffects
 		private ITimeline track;
 		private FieldInfo enable;
 		private object thisEffect;
-		readonly private IHost ho;
+		private IHost ho;
 		bool err;
 
 		/// <summary>
@@ -485,6 +485,15 @@ namespace syreMex.PresetEffects
 			}
 		}
 
+		public KeyFrame[] GetPresetProperty(int index, string propertyName)
+		{
+			throw new NotSupportedException();
+		}
+
+		public byte[] ProcessingAudio(byte[] audio, IEffectProperty[] property)
+		{
+			throw new NotSupportedException();
+		}
 
 		public void Dispose()
 		{

@@ -11,10 +11,7 @@ using syreMex.Plugin ;
 using syreMex.Plugin.Controls;
 using syreMex.Plugin.Interface;
 using syreMex.Plugin.Utils;
-using syreMex.AEInformation;
 using syreMex.History;
-using syreMex.Utils;
-using syreMex.Utils.CrossBitmap;
 
 namespace syreMex.PresetEffects
 {
@@ -107,7 +104,7 @@ namespace syreMex.PresetEffects
 			{
 				// Only a Jump key frame followed by another key blends toward that key's speed;
 				// other keys hold their own speed.
-				if (prev.Type == KeyFrameType.Jump && index != prev.Frame) {
+				if (prev.Type == KeyFrameType.Changeable && index != prev.Frame) {
 					var next = GetNextKeyFrame(prev.Frame);
 					if (next != null) {//ジャンプしてる
 					

@@ -67,7 +67,7 @@ namespace syreMex.PresetEffects
 
         public MediaType CorrespondingType
         {
-            get { return MediaType.ImageAudio; }
+            get { return MediaType.All; }
         }
 
         public void Initialize(IHost host, MediaInfo info)

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 namespace syreMex.Plugin.Controls
 {
 	/// <summary>単体選択パラメータ</summary>
-	public class SelectableEditControl : PropertyEditSkeleton
+	public class SelectableEditControl : PropertyEditSkeleton, Interface.IPropertyEditControl, Interface.IScalingTimeline, Interface.ISynchronizeKeyFrame
 	{
 		private Property.SelectableProperty def;
 		private string n = "";

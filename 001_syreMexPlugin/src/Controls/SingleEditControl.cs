@@ -11,7 +11,7 @@ using System.Windows.Forms;
 namespace syreMex.Plugin.Controls
 {
 	/// <summary>数値パラメータ用の編集コントロール</summary>
-	public class SingleEditControl : PropertyEditSkeleton
+	public class SingleEditControl : PropertyEditSkeleton, Interface.IPropertyEditControl, Interface.IScalingTimeline, Interface.ISynchronizeKeyFrame
 	{
 		/// <summary>
 		/// Holds the value under the mouse minus the X position at press time. Adding the current X

@@ -194,6 +194,51 @@ namespace syreMex.Plugin.Controls
 
     public class KeyFramePoint : Label
     {
+        private bool selected;
+
+        public KeyFramePoint(Utils.KeyFrame frame)
+        {
+            Frame = frame.Frame;
+            Type = frame.Type;
+            EffectProperty = frame.Property;
+            BackColor = Color.Gray;
+        }
+
+        public KeyFramePoint(int frame, Interface.IEffectProperty property)
+        {
+            Frame = frame;
+            EffectProperty = property;
+            BackColor = Color.Gray;
+        }
+
+        /// <summary>
+        /// 呼び出すたびに新しい KeyFrame を返します。クリップボードや貼り付けで書き換えられても、この点は
+        /// 変わりません。
+        /// </summary>
+        public Utils.KeyFrame KeyFrame
+        {
+            get { return new Utils.KeyFrame { Frame = Frame, Property = EffectProperty, Type = Type }; }
+        }
+
+        public Interface.IEffectProperty EffectProperty
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// 選択の表示だけを切り替えます。選択の状態は PropertyEditSkeleton が持ちます。
+        /// </summary>
+        public bool Selected
+        {
+            get { return selected; }
+            set
+            {
+                selected = value;
+                BackColor = value ? Color.OrangeRed : Color.Gray;
+            }
+        }
+
         public int Frame
         {
             get;

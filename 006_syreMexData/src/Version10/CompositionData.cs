@@ -1,5 +1,4 @@
 using System;
-using syreMex.Plugin.Cores;
 using syreMex.Plugin.Utils;
 
 namespace syreMex.Data.Version10

@@ -1,5 +1,4 @@
 using System;
-using syreMex.Plugin.Cores;
 using System.Drawing;
 using syreMex.Plugin;
 

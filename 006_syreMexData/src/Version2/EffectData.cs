@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using syreMex.Plugin.Cores;
-using syreMex.Plugin.Material;
-using syreMex.Plugin.Material.GDI;
-using syreMex.Plugin.Material.Ex2D;
 using syreMex.Plugin.Utils;
 using syreMex.Plugin;
 

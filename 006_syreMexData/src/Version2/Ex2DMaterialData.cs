@@ -1,10 +1,6 @@
 using System;
-using syreMex.Plugin.Cores;
-using syreMex.Plugin.Material;
-using syreMex.Plugin.Material.GDI;
 using syreMex.Plugin.Utils;
 
-using syreMex.Plugin.Material.Ex2D;
 
 namespace syreMex.Data.Version2
 {

@@ -1,9 +1,4 @@
 using System;
-using syreMex.Plugin.Cores;
-using syreMex.Plugin.Material;
-using syreMex.Plugin.Material.GDI;
-using syreMex.Plugin.Material.GDIp;
-using syreMex.Plugin.Material.Ex2D;
 using syreMex.Plugin.Utils;
 
 namespace syreMex.Data.Version2

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using syreMex.Plugin.Cores;
 using syreMex.Plugin;
 
 namespace syreMex.Data.Version2

@@ -1,8 +1,5 @@
 using System;
-using syreMex.Plugin.Cores;
-using syreMex.Plugin.Material;
 
-using syreMex.Plugin.Material.OpenGL;
 using syreMex.Plugin.Utils;
 
 namespace syreMex.Data.Version2

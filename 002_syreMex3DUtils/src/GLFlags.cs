@@ -1,0 +1,84 @@
+namespace syreMex._3DUtils
+{
+	/// <summary>
+	/// OpenGL の列挙値 (GLenum / GLbitfield)。値は OpenGL の標準値です。
+	/// 同じ値に GL_ 形式と短い名前の二通りの名前を持つものがあります。
+	/// </summary>
+	public enum GLFlags : uint
+	{
+		// テクスチャ比較モードの GL_NONE と同じ値 (0)
+		GL_POINTS = 0x0000,
+		Polygon = 0x0009,
+
+		DepthBufferBit = 0x00000100,
+		ColorBufferBit = 0x00004000,
+		// GetTexLevelParameter では GL_TEXTURE_WIDTH と同じ値として使われる
+		GL_TRANSFORM_BIT = 0x00001000,
+
+		LessOrEqual = 0x0203,
+		Greater = 0x0204,
+
+		GL_BACK = 0x0405,
+
+		DepthTest = 0x0B71,
+		AlphaTest = 0x0BC0,
+		Blend = 0x0BE2,
+
+		GL_PACK_ALIGNMENT = 0x0D05,
+		GL_MAX_TEXTURE_SIZE = 0x0D33,
+		GL_TEXTURE_2D = 0x0DE1,
+
+		// 光源・マテリアル
+		GL_AMBIENT = 0x1200,
+		GL_DIFFUSE = 0x1201,
+		GL_SPECULAR = 0x1202,
+		GL_POSITION = 0x1203,
+		GL_SPOT_DIRECTION = 0x1204,
+		GL_SPOT_EXPONENT = 0x1205,
+		GL_SPOT_CUTOFF = 0x1206,
+		GL_CONSTANT_ATTENUATION = 0x1207,
+		GL_LINEAR_ATTENUATION = 0x1208,
+		GL_QUADRATIC_ATTENUATION = 0x1209,
+		GL_EMISSION = 0x1600,
+		GL_SHININESS = 0x1601,
+
+		GL_UNSIGNED_BYTE = 0x1401,
+		GL_UNSIGNED_INT = 0x1405,
+
+		// 行列モード
+		Modelview = 0x1700,
+		Projection = 0x1701,
+		GL_PROJECTION = 0x1701,
+
+		GL_DEPTH_COMPONENT = 0x1902,
+		GL_RGBA = 0x1908,
+
+		GL_VERSION = 0x1F02,
+		GL_EXTENSIONS = 0x1F03,
+
+		GL_NEAREST = 0x2600,
+		GL_LINEAR = 0x2601,
+		GL_TEXTURE_MAG_FILTER = 0x2800,
+		GL_TEXTURE_MIN_FILTER = 0x2801,
+
+		GL_LUMINANCE16 = 0x8042,
+		GL_PROXY_TEXTURE_2D = 0x8064,
+		GL_BGRA_EXT = 0x80E1,
+		GL_DEPTH_COMPONENT24 = 0x81A6,
+		GL_DEPTH_TEXTURE_MODE = 0x884B,
+		GL_TEXTURE_COMPARE_MODE = 0x884C,
+
+		// シェーダ
+		GL_FRAGMENT_SHADER = 0x8B30,
+		GL_VERTEX_SHADER = 0x8B31,
+		GL_COMPILE_STATUS = 0x8B81,
+		GL_LINK_STATUS = 0x8B82,
+		GL_INFO_LOG_LENGTH = 0x8B84,
+
+		// フレームバッファオブジェクト (EXT)
+		GL_COLOR_ATTACHMENT0_EXT = 0x8CE0,
+		GL_DEPTH_ATTACHMENT_EXT = 0x8D00,
+		GL_FRAMEBUFFER_EXT = 0x8D40,
+		GL_RENDERBUFFER_EXT = 0x8D41,
+	}
+}

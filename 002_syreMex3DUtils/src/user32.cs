@@ -1,0 +1,15 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace syreMex._3DUtils
+{
+	public static class user32
+	{
+
+		[DllImport("user32.dll",SetLastError=true)]
+		public static extern IntPtr GetDC(
+			IntPtr hWnd // handle to window
+			);
+
+	}
+}
