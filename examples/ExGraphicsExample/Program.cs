@@ -30,11 +30,11 @@ namespace syreMex.Examples
 				ExGraphics eg = new ExGraphics(canvas);
 				// 背景画像がなければ白地に描く
 				if(args.Length <= 4) eg.Clear(Color.White);
-				// 入力画像の中心を原点に移し、回転してから背景の中心へ置く
+				// 入力画像の中心を原点に移し、回転してから背景の中心へ置く(画素は整数座標の点)
 				Matrix3D m = new Matrix3D();
-				m.Translate(-image.Width / 2f, -image.Height / 2f);
+				m.Translate(-(image.Width - 1) / 2f, -(image.Height - 1) / 2f);
 				m.Rotate(angle);
-				m.Translate(canvas.Width / 2f, canvas.Height / 2f);
+				m.Translate((canvas.Width - 1) / 2f, (canvas.Height - 1) / 2f);
 				eg.Transform = m;
 				eg.BlendMethod = mode;
 				eg.DrawImage(image, PointF.Empty);
