@@ -52,10 +52,10 @@ namespace syreMex.Tests
 			Assert.Equal(20.0, PluginUtils.CatmullRom(0.0, 10, 20, 30, 5, 15, 15), 6);
 			Assert.Equal(15.0, PluginUtils.CatmullRom(0.0, 10, 20, 30, 5, 15, 10), 6);
 			Assert.Equal(56.25, PluginUtils.CatmullRom(0.0, 0, 100, 0, 0, 10, 5), 6);
-			// 両端の 2 次微分が 0 のスプライン: (0,0) (10,100) (20,0) の 5 では 68.75、範囲外は端の値
+			// 両端の 2 次微分が 0 のスプライン: (0,0) (10,100) (20,0) (30,100) はキーを通り、5 で 75、15 で 50、範囲外は端の値
+			Assert.Equal(new double[] { 0, 75, 100, 50, 100, 100 }, new[] { -1, 5, 10, 15, 30, 40 }.Select(x => PluginUtils.Spline(3, new[] { 0, 10, 20, 30 }, new double[] { 0, 100, 0, 100 }, x)));
+			// 3 点 (0,0) (10,100) (20,0) の 5 では 68.75
 			int[] f = { 0, 10, 20 };
-			double[] v = { 0, 100, 0 };
-			Assert.Equal(new[] { 0, 68.75, 100, 68.75, 0, 0 }, new[] { 0, 5, 10, 15, 20, 30 }.Select(x => PluginUtils.Spline(2, f, v, x)));
 			Assert.Equal(69, PluginUtils.Spline(2, f, new[] { 0, 100, 0 }, 5));
 			Assert.Equal(new SizeF(68.75f, 0), PluginUtils.Spline(2, f, new[] { new SizeF(0, 0), new SizeF(100, 0), new SizeF(0, 0) }, 5));
 		}

@@ -125,6 +125,7 @@ namespace syreMex.Plugin.Controls {
 			// 
 			// label3
 			// 
+			this.label3.Cursor = Cursors.Cross;
 			this.label3.Dock = DockStyle.Right;
 			this.label3.Image = Properties.Resources.syringe;
 			this.label3.Name = "label3";

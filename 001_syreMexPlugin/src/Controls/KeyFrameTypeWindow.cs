@@ -29,6 +29,7 @@ namespace syreMex.Plugin.Controls
 			radios = new RadioButton[modes.Length + 1];
 			FlowLayoutPanel body = new FlowLayoutPanel();
 			body.FlowDirection = FlowDirection.TopDown;
+			body.WrapContents = false;
 			body.AutoSize = true;
 			for (int i = 0; i < radios.Length; i++)
 			{
@@ -76,6 +77,7 @@ namespace syreMex.Plugin.Controls
 			buttons.Controls.AddRange(new Control[] { ok, cancel });
 			FlowLayoutPanel panel = new FlowLayoutPanel();
 			panel.FlowDirection = FlowDirection.TopDown;
+			panel.WrapContents = false;
 			panel.AutoSize = true;
 			panel.Padding = new Padding(8);
 			panel.Controls.AddRange(new Control[] { body, buttons });
