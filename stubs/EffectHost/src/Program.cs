@@ -65,8 +65,9 @@ namespace syreMex.EffectHost {
 			}
 			Assembly asm = Assembly.LoadFrom(pos[1]);
 			if (cmd == "list") {
-				// 参照先を読み込めないプラグイン (Mono での WPF など) のエフェクトは使えないと報告します
-				string missing = string.Join(", ", asm.GetReferencedAssemblies().Where(n => !CanLoad(n)).Select(n => n.Name));
+				// 参照先がプラグインの横にもなく読み込めないプラグイン (Mono での WPF など) のエフェクトは使えないと報告します
+				string dir = Path.GetDirectoryName(Path.GetFullPath(pos[1]));
+				string missing = string.Join(", ", asm.GetReferencedAssemblies().Where(n => !CanLoad(n, dir)).Select(n => n.Name));
 				foreach (Type t in EffectTypes(asm)) {
 					if (missing.Length > 0) {
 						w.WriteLine("{0}\t読み込めません: {1} がありません", t.Name, missing);
@@ -111,7 +112,10 @@ namespace syreMex.EffectHost {
 			return 0;
 		}
 
-		private static bool CanLoad(AssemblyName name) {
+		private static bool CanLoad(AssemblyName name, string dir) {
+			if (File.Exists(Path.Combine(dir, name.Name + ".dll"))) {
+				return true;
+			}
 			try {
 				Assembly.Load(name);
 				return true;
