@@ -131,13 +131,20 @@ namespace syreMex.Plugin.Utils {
 			return new Bitmap(size.Width, size.Height, PixelFormat.Format32bppArgb);
 		}
 
-		/// <summary>画像を Format32bppArgb の新しい画像に写します</summary>
+		/// <summary>
+		/// 画像を Format32bppArgb の新しい画像に写します。半透明の画素も値を変えないよう、描画ではなく
+		/// LockBits で変換して写します (Mono の Bitmap.Clone(rect, format) は元の形式のまま返します)
+		/// </summary>
 		public static Bitmap ConvertBitmap(Bitmap image) {
+			Rectangle rect = new Rectangle(0, 0, image.Width, image.Height);
 			Bitmap result = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb);
-			using (Graphics g = Graphics.FromImage(result)) {
-				g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
-				g.DrawImage(image, new Rectangle(0, 0, image.Width, image.Height));
-			}
+			BitmapData from = image.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+			BitmapData to = result.LockBits(rect, ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+			byte[] buf = new byte[from.Stride * from.Height];
+			System.Runtime.InteropServices.Marshal.Copy(from.Scan0, buf, 0, buf.Length);
+			System.Runtime.InteropServices.Marshal.Copy(buf, 0, to.Scan0, buf.Length);
+			image.UnlockBits(from);
+			result.UnlockBits(to);
 			return result;
 		}
 	}

@@ -8,10 +8,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using syreMex.Plugin.Interface;
@@ -49,7 +47,7 @@ namespace syreMex.EffectHost {
 			string[] files = Directory.Exists(path) ? Directory.GetFiles(path).OrderBy(f => f, StringComparer.Ordinal).ToArray() : new[] { path };
 			return new Track(files.Select(f => {
 				using (Bitmap b = new Bitmap(f)) {
-					return ToArgb(b);
+					return PluginUtils.ConvertBitmap(b);
 				}
 			}).ToArray());
 		}
@@ -74,21 +72,7 @@ namespace syreMex.EffectHost {
 
 		/// <summary>フレームの複製を返します。クリップの外は端のフレームです</summary>
 		public Bitmap GetFrame(int frame) {
-			return ToArgb(frames[Math.Max(0, Math.Min(frame, frames.Length - 1))]);
-		}
-
-		/// <summary>32bppArgb の複製です。Mono の Bitmap.Clone(rect, format) は元の形式のまま返すため、LockBits で変換して写します</summary>
-		private static Bitmap ToArgb(Bitmap source) {
-			Rectangle rect = new Rectangle(Point.Empty, source.Size);
-			Bitmap b = new Bitmap(source.Width, source.Height, PixelFormat.Format32bppArgb);
-			BitmapData from = source.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
-			BitmapData to = b.LockBits(rect, ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
-			byte[] buf = new byte[from.Stride * from.Height];
-			Marshal.Copy(from.Scan0, buf, 0, buf.Length);
-			Marshal.Copy(buf, 0, to.Scan0, buf.Length);
-			source.UnlockBits(from);
-			b.UnlockBits(to);
-			return b;
+			return PluginUtils.ConvertBitmap(frames[Math.Max(0, Math.Min(frame, frames.Length - 1))]);
 		}
 
 		public AnchorImage GetImage(int frame, bool applyEffect) {
