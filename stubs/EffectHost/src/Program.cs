@@ -26,6 +26,8 @@ namespace syreMex.EffectHost {
 
 		[STAThread]
 		public static int Main(string[] args) {
+			// Windows のフォント "MS UI Gothic" の代役 (fonts.conf) を、最初のフォントを作る前に fontconfig に渡します
+			Environment.SetEnvironmentVariable("FONTCONFIG_FILE", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fonts.conf"));
 			try {
 				return Run(args, Console.Out);
 			} catch (Exception e) {
