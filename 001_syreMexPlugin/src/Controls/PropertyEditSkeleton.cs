@@ -774,8 +774,13 @@ namespace syreMex.Plugin.Controls
 		/// </summary>
 		private void RemovePoint(int index)
 		{
-			timelinePanel1.Remove(points[index]);
+			KeyFramePoint point = points[index];
+			timelinePanel1.Remove(point);
 			points.Remove(index);
+			if (selected.Remove(point))
+			{
+				point.Selected = false;
+			}
 		}
 		#endregion
 		#region PropertyChange(int index, IEffectProperty property)
@@ -1227,7 +1232,10 @@ namespace syreMex.Plugin.Controls
                         }
                         break;
                 }
-                ChangeType(selected.ToArray(), next);
+                if (next != KeyFrameType.None)
+                {
+                    ChangeType(selected.ToArray(), next);
+                }
                 timelinePanel1.Refresh();
             }
         }
