@@ -264,7 +264,7 @@ namespace syreMex.Plugin.Controls
                 // because GetProperty casts every keyframe property to RadianProperty.
                 if (frames[i].Property is RadianFProperty)
                 {
-                    frames[i].Property = (RadianProperty)frames[i].Property;
+                    frames[i].Property = (RadianProperty)(RadianFProperty)frames[i].Property;
                 }
             }
 
@@ -335,6 +335,8 @@ namespace syreMex.Plugin.Controls
                     this.textBox1.Text = this.label4.Text = r.ToString();
                     this.textBox2.Text = this.label5.Text = c.ToString();
                 }
+                this.label4.Text = r.ToString();
+                this.label5.Text = c.ToString();
                 this.SetProperty(new RadianProperty(n, r, c));
                 this.label4.Visible = true;
                 this.textBox1.Visible = false;
@@ -351,6 +353,10 @@ namespace syreMex.Plugin.Controls
 
         private void _MouseClick(object sender, MouseEventArgs e)
         {
+            if (moved)
+            {
+                return;
+            }
             // Swaps both labels for their text boxes so both numbers can be typed.
             this.textBox1.Visible = true;
             this.label4.Visible = false;
