@@ -362,6 +362,10 @@ namespace syreMex.Plugin.Controls
 		}
 		private void label2_MouseClick(object sender, MouseEventArgs e)
 		{
+			if (moved)
+			{
+				return;
+			}
 			textBox1.Visible = true;
 			label2.Visible = false;
 		}
