@@ -810,6 +810,8 @@ namespace syreMex.Plugin.Controls
 					}
 					base.SetProperty(new PointFProperty(this.PropertyName, new System.Drawing.PointF(width, height), pdef.XMax, pdef.XMin, pdef.YMax, pdef.YMin));
 				}
+				label3.Text = width.ToString();
+				label4.Text = height.ToString();
 				moved = true;
 			}
 		}
@@ -978,6 +980,10 @@ namespace syreMex.Plugin.Controls
 		/// </summary>
 		private void _MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
+			if (moved)
+			{
+				return;
+			}
 			this.textBox1.Text = label3.Text;
 			this.textBox2.Text = label4.Text;
 			this.textBox1.Visible = true;
