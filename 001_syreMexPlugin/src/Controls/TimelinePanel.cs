@@ -178,10 +178,10 @@ namespace syreMex.Plugin.Controls
             }
 
             {
-                // Unlike the markers, this subtracts before dividing, so cursor 7 with Position 2
-                // and scale 2 gives (5 / 2) * 10 = 20. The block is drawn whenever some part of
+                // Like the markers, each term is divided separately, so cursor 7 with Position 2
+                // and scale 2 gives (3 - 1) * 10 = 20. The block is drawn whenever some part of
                 // its 11 pixels can fall inside the control.
-                int point = ((cursor - position) / scale) * 10;
+                int point = ((cursor / scale) - (position / scale)) * 10;
                 if (point > -11 && point < this.Width)
                 {
                     Brush cursorBrush = new SolidBrush(Color.FromArgb(127, 255, 64, 127));
