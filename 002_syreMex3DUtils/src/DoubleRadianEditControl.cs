@@ -302,6 +302,10 @@ namespace syreMex._3DUtils
         /// </summary>
         private void _MouseClick(object sender, MouseEventArgs e)
         {
+            if (moved)
+            {
+                return;
+            }
             this.textBox1.Visible = true;
             this.label5.Visible = false;
             this.textBox2.Visible = true;
@@ -427,6 +431,8 @@ namespace syreMex._3DUtils
                     textBox2.Text = label4.Text = temp.ToString();
                     textBox1.Text = label5.Text = temp2.ToString();
                 }
+                label4.Text = temp.ToString();
+                label5.Text = temp2.ToString();
                 // After the value is stored, both parts go back to label display.
                 SetProperty(new DoubleRadianProperty(n, temp, temp2));
                 this.label4.Visible = true;
