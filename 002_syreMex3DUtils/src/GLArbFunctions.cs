@@ -229,7 +229,7 @@ namespace syreMex._3DUtils
 			{
 				byte[] buff = new byte[count];
 				glGetInfoLogARB(handle, count, out length, buff);
-				value = Encoding.ASCII.GetString(buff);
+				value = Encoding.ASCII.GetString(buff, 0, length);
 				return;
 			}
 			throw new NotSupportedException("Not Support OpenGL Extension");
