@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Windows entry points that 002_syreMex3DUtils calls: opengl32 wgl*, gdi32
- * ChoosePixelFormat / DescribePixelFormat / SetPixelFormat / SwapBuffers, user32 GetDC and
+ * ChoosePixelFormat / DescribePixelFormat / SetPixelFormat / SwapBuffers, user32 GetDC / ReleaseDC and
  * kernel32 LoadLibrary. They are implemented on GLX over the X window of the hidden Panel
  * (under Mono, Control.Handle is the X window id, so the HWND and the HDC are that id).
  * gl* are not defined here: syreMex3DUtils.dll.config maps opengl32.dll to this library, and
@@ -41,6 +41,7 @@ static XVisualInfo *window_visual(void *hdc)
 }
 
 void *GetDC(void *hwnd) { return hwnd; }
+int ReleaseDC(void *hwnd, void *hdc) { return 1; }
 void *LoadLibraryA(const char *name) { return (void *)1; }
 void *LoadLibrary(const char *name) { return (void *)1; }
 

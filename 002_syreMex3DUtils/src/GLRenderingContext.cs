@@ -235,7 +235,14 @@ namespace syreMex._3DUtils
 				hRC = IntPtr.Zero;
 			}
 			if (canvas != null)
+			{
+				if (hDC != IntPtr.Zero)
+				{
+					user32.ReleaseDC(canvas.Handle, hDC);
+					hDC = IntPtr.Zero;
+				}
 				canvas.Dispose();
+			}
 		}
 		#endregion
 		//=============================================

@@ -10,6 +10,11 @@ namespace syreMex._3DUtils
 		public static extern IntPtr GetDC(
 			IntPtr hWnd // handle to window
 			);
+		[DllImport("user32.dll")]
+		public static extern int ReleaseDC(
+			IntPtr hWnd, // handle to window
+			IntPtr hDC // handle to DC
+			);
 
 	}
 }
