@@ -73,6 +73,8 @@ namespace syreMex._3DUtils
 					ext.GetShaderiv(vert,GLFlags.GL_INFO_LOG_LENGTH,ref tint);
 					int tint2 = 0;
 					ext.GetShaderInfoLog(vert,tint,out tint2,ref err);
+					ext.DeleteShader(vert);
+					ext.DeleteShader(frag);
 					success = false;
 					return;
 				}
@@ -82,6 +84,8 @@ namespace syreMex._3DUtils
 					ext.GetShaderiv(frag,GLFlags.GL_INFO_LOG_LENGTH,ref tint);
 					int tint2 = 0;
 					ext.GetShaderInfoLog(frag,tint,out tint2,ref err);
+					ext.DeleteShader(vert);
+					ext.DeleteShader(frag);
 					success = false;
 					return;
 				}
@@ -127,7 +131,7 @@ namespace syreMex._3DUtils
 						gl.TexImage2D(GLFlags.GL_TEXTURE_2D,0,(int)GLFlags.GL_DEPTH_COMPONENT24,ts,ts,0,GLFlags.GL_DEPTH_COMPONENT,GLFlags.GL_UNSIGNED_INT,IntPtr.Zero);
 						gl.TexParameter(GLFlags.GL_TEXTURE_2D,GLFlags.GL_TEXTURE_MIN_FILTER,GLFlags.GL_NEAREST);
 						gl.TexParameter(GLFlags.GL_TEXTURE_2D,GLFlags.GL_TEXTURE_MAG_FILTER,GLFlags.GL_NEAREST);
-						gl.TexParameter(GLFlags.GL_TEXTURE_2D,GLFlags.GL_DEPTH_TEXTURE_MODE,GLFlags.GL_LUMINANCE16);
+						gl.TexParameter(GLFlags.GL_TEXTURE_2D,GLFlags.GL_DEPTH_TEXTURE_MODE,GLFlags.GL_LUMINANCE);
 						gl.TexParameter(GLFlags.GL_TEXTURE_2D,GLFlags.GL_TEXTURE_COMPARE_MODE,GLFlags.GL_POINTS);
 						gl.CopyTexSubImage2D(GLFlags.GL_TEXTURE_2D,0,0,0,0,0,s.Width,s.Height);
 						success = true;
