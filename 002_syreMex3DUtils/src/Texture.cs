@@ -133,7 +133,7 @@ namespace syreMex._3DUtils{
 					double d = Math.Log(image.Width,2);
 					double q = Math.Log(image.Height,2);
 					if(d - Math.Floor(d) > 0 || q - Math.Floor(q) > 0 || d != q){
-						tsize = (int)Math.Pow(2,Math.Truncate(Math.Log(tsize,2))+ 1);
+						tsize = (int)Math.Pow(2,Math.Ceiling(Math.Log(tsize,2)));
 						Bitmap nim = new Bitmap(tsize,tsize,PixelFormat.Format32bppArgb);
 						Graphics g = Graphics.FromImage(nim);
 						try{
