@@ -471,10 +471,12 @@ namespace syreMex._3DUtils
         /// number of color planes
         /// </summary>
         public byte bmPlanes;
+        private byte bmPlanesHigh;
         /// <summary>
         /// number of bits required to indicate the color of a pixel.
         /// </summary>
         public byte bmBitsPixel;
+        private byte bmBitsPixelHigh;
         /// <summary>
         /// pointer to the location of the bit values for the bitmap
         /// </summary>
