@@ -343,7 +343,7 @@ namespace syreMex._3DUtils
 		[DllImport("opengl32.dll",SetLastError=true,EntryPoint="glGetBooleanv")]
 		public static extern void GetBoolean(
 			GLFlags pname,  // parameter name
-			out bool enable     // parameter value
+			[MarshalAs(UnmanagedType.U1)] out bool enable     // parameter value
 			);
 
 		[SuppressUnmanagedCodeSecurity]
