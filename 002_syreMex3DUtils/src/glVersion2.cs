@@ -260,7 +260,7 @@ namespace syreMex._3DUtils
 			{
 				byte[] buff = new byte[count];
 				glGetShaderInfoLog(handle, count, out length, buff);
-				value = Encoding.ASCII.GetString(buff);
+				value = Encoding.ASCII.GetString(buff, 0, length);
 				return;
 			}
 			throw new NotSupportedException("Not Support OpenGL Extension");
@@ -274,7 +274,7 @@ namespace syreMex._3DUtils
 			{
 				byte[] buff = new byte[count];
 				glGetProgramInfoLog(handle, count, out length, buff);
-				value = Encoding.ASCII.GetString(buff);
+				value = Encoding.ASCII.GetString(buff, 0, length);
 				return;
 			}
 			throw new NotSupportedException("Not Support OpenGL Extension");
