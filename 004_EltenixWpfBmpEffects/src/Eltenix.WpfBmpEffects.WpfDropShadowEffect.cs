@@ -117,7 +117,7 @@ namespace Eltenix.WpfBmpEffects
             if (propOn)
             {
                 System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image);
-                BitmapData data = image.LockBits(new System.Drawing.Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                BitmapData data = image.LockBits(new System.Drawing.Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                 byte[] dstbuf = new byte[image.Width * image.Height * 4];
                 if (propZeroClear)
                 {
@@ -161,7 +161,7 @@ namespace Eltenix.WpfBmpEffects
                 }
                 dc.DrawImage(cb, new Rect(0d, 0d, image.Width, image.Height));
                 dc.Close();
-                RenderTargetBitmap rtb = new RenderTargetBitmap(image.Width, image.Height, g.DpiX, g.DpiY, System.Windows.Media.PixelFormats.Pbgra32);
+                RenderTargetBitmap rtb = new RenderTargetBitmap(image.Width, image.Height, 96d, 96d, System.Windows.Media.PixelFormats.Pbgra32);
                 rtb.Render(dv);
                 rtb.CopyPixels(dstbuf, rtb.PixelWidth * 4, 0);
                 Marshal.Copy(dstbuf, 0, data.Scan0, dstbuf.Length);
