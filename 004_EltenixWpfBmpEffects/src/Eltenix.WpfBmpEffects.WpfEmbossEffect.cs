@@ -88,7 +88,7 @@ namespace Eltenix.WpfBmpEffects
             if (propOn)
             {
                 System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image);
-                BitmapData data = image.LockBits(new System.Drawing.Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                BitmapData data = image.LockBits(new System.Drawing.Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                 CachedBitmap cb = (CachedBitmap)System.Windows.Media.Imaging.BitmapSource.Create(image.Width, image.Height, g.DpiX, g.DpiY, System.Windows.Media.PixelFormats.Pbgra32, null, data.Scan0, image.Width * image.Height * 4, data.Stride);
                 DrawingVisual dv = new DrawingVisual();
                 DrawingContext dc = dv.RenderOpen();
@@ -98,7 +98,7 @@ namespace Eltenix.WpfBmpEffects
                 dc.PushEffect(ebe, null);
                 dc.DrawImage(cb, new Rect(0d, 0d, image.Width, image.Height));
                 dc.Close();
-                RenderTargetBitmap rtb = new RenderTargetBitmap(image.Width, image.Height, g.DpiX, g.DpiY, System.Windows.Media.PixelFormats.Pbgra32);
+                RenderTargetBitmap rtb = new RenderTargetBitmap(image.Width, image.Height, 96d, 96d, System.Windows.Media.PixelFormats.Pbgra32);
                 rtb.Render(dv);
                 IntPtr imagePtr = data.Scan0;
                 int stride = data.Stride;
