@@ -113,7 +113,7 @@ namespace Eltenix.WpfBmpEffects
             if (enabled)
             {
                 Graphics g = Graphics.FromImage(image);
-                var bitmapData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+                var bitmapData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);
                 var pixels = new byte[image.Width * image.Height * 4];
 
                 if (chiralAniso)
@@ -160,7 +160,7 @@ namespace Eltenix.WpfBmpEffects
  
                 dc.Close();
                 
-                RenderTargetBitmap targetBitmap = new RenderTargetBitmap(image.Width, image.Height, g.DpiX, g.DpiY, System.Windows.Media.PixelFormats.Pbgra32);
+                RenderTargetBitmap targetBitmap = new RenderTargetBitmap(image.Width, image.Height, 96d, 96d, System.Windows.Media.PixelFormats.Pbgra32);
                 targetBitmap.Render(drawing);
                 targetBitmap.CopyPixels(pixels, targetBitmap.PixelWidth * 4, 0);
                 Marshal.Copy(pixels, 0, bitmapData.Scan0, pixels.Length);
