@@ -32,7 +32,7 @@ namespace syreMex._2DUtils
 		
 		public Matrix3D Transform
 		{
-			get { return m; }
+			get { Matrix3D t = m.Clone(); t.Invert(); return t; }
 			set
 			{
 				m = value.Clone();
@@ -81,6 +81,7 @@ namespace syreMex._2DUtils
 		
 		public void DrawImage(Bitmap image, PointF point)
 		{
+			Matrix3D m = this.m.Clone();
 			m.Translate(-point.X, -point.Y);
 			int width = image.Width;
 			int height = image.Height;
@@ -273,6 +274,7 @@ namespace syreMex._2DUtils
 		
 		public void DrawImageMT(Bitmap image, PointF point)
 		{
+			Matrix3D m = this.m.Clone();
 			m.Translate(-point.X, -point.Y);
 			int width = image.Width;
 			int height = image.Height;
