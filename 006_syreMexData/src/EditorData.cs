@@ -1858,8 +1858,9 @@ namespace syreMex.Data
 				}
 
 			}
-			catch (System.Exception)
+			catch (System.Exception e)
 			{
+				MessageBox.Show("読み込みに失敗しました。\r\n" + e.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return null;
 			}
 		}

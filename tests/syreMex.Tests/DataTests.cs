@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
 using syreMex.Data;
 using syreMex.Plugin.Property;
 using syreMex.Plugin.Utils;
@@ -109,12 +110,30 @@ namespace syreMex.Tests
 			AssertProject(DataController.Load(path));
 		}
 
+		// 読み込みに失敗すると出るメッセージボックスを閉じ、出たことを確かめる
+		static ProjectData LoadClosingMessage(string file)
+		{
+			bool shown = false;
+			EventHandler close = (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) { shown = true; f.Close(); } };
+			Application.Idle += close;
+			try
+			{
+				ProjectData data = DataController.Load(file);
+				Assert.True(shown);
+				return data;
+			}
+			finally
+			{
+				Application.Idle -= close;
+			}
+		}
+
 		[Fact]
 		public void LoadGivesNullForMissingJunkAndUnknownVersion()
 		{
-			Assert.Null(DataController.Load(path + ".missing"));
+			Assert.Null(LoadClosingMessage(path + ".missing"));
 			File.WriteAllText(path, "no project");
-			Assert.Null(DataController.Load(path));
+			Assert.Null(LoadClosingMessage(path));
 			WriteBox(path, 11, (syreMex.Data.Version10.ProjectData)MakeProject());
 			Assert.Null(DataController.Load(path));
 		}
