@@ -50,13 +50,13 @@ namespace syreMex.PresetEffects {
 		public byte[] ProcessingAudio(byte[] audio, IEffectProperty[] property) {
 			double vol = ((Int32Property)property[0]).TypeSafeValue;
 			
-			if (vol >= 100) return audio;
+			if (vol == 100) return audio;
 			if (vol <= 0) return new byte[audio.Length];
 			
 			short[] buf = new short[audio.Length / 2];
 			Buffer.BlockCopy(audio, 0, buf, 0, audio.Length);
 			for (int i = 0; i < buf.Length; i++)
-				buf[i] = (short)Math.Round(buf[i] * (vol / 100), 0, MidpointRounding.ToEven);
+				buf[i] = (short)Math.Max(short.MinValue, Math.Min(short.MaxValue, Math.Round(buf[i] * (vol / 100), 0, MidpointRounding.ToEven)));
 			Buffer.BlockCopy(buf, 0, audio, 0, audio.Length);
 			
 			return audio;
