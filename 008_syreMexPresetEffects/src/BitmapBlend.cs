@@ -605,9 +605,9 @@ namespace syreMex.PresetEffects
                     bi = (y * bwidth + x) * 4;
                     ti = (y * twidth + x) * 4;
 
-                    bbuf[bi] = (byte)(Math.Min(bbuf[bi], tbuf[ti]) * b);
-                    bbuf[bi + 1] = (byte)(Math.Min(bbuf[bi + 1], tbuf[ti + 1]) * b);
-                    bbuf[bi + 2] = (byte)(Math.Min(bbuf[bi + 2], tbuf[ti + 2]) * b);
+                    bbuf[bi] = (byte)(bbuf[bi] + (Math.Min(bbuf[bi], tbuf[ti]) - bbuf[bi]) * b);
+                    bbuf[bi + 1] = (byte)(bbuf[bi + 1] + (Math.Min(bbuf[bi + 1], tbuf[ti + 1]) - bbuf[bi + 1]) * b);
+                    bbuf[bi + 2] = (byte)(bbuf[bi + 2] + (Math.Min(bbuf[bi + 2], tbuf[ti + 2]) - bbuf[bi + 2]) * b);
                 }
 
             Marshal.Copy(bbuf, 0, bmpData.Scan0, bbuf.Length);
@@ -637,9 +637,9 @@ namespace syreMex.PresetEffects
                 {
                     bi = (y * bwidth + x) * 4;
                     ti = (y * twidth + x) * 4;
-                    bbuf[bi] = (byte)(Math.Max(bbuf[bi], tbuf[ti]) * b);
-                    bbuf[bi + 1] = (byte)(Math.Max(bbuf[bi + 1], tbuf[ti + 1]) * b);
-                    bbuf[bi + 2] = (byte)(Math.Max(bbuf[bi + 2], tbuf[ti + 2]) * b);
+                    bbuf[bi] = (byte)(bbuf[bi] + (Math.Max(bbuf[bi], tbuf[ti]) - bbuf[bi]) * b);
+                    bbuf[bi + 1] = (byte)(bbuf[bi + 1] + (Math.Max(bbuf[bi + 1], tbuf[ti + 1]) - bbuf[bi + 1]) * b);
+                    bbuf[bi + 2] = (byte)(bbuf[bi + 2] + (Math.Max(bbuf[bi + 2], tbuf[ti + 2]) - bbuf[bi + 2]) * b);
                 }
 
             Marshal.Copy(bbuf, 0, bmpData.Scan0, bbuf.Length);

@@ -664,9 +664,9 @@ namespace syreMex.PresetEffects
                 {
                     int backIdx = (h * backW + w) * 4;
                     int topIdx = (h * topW + w) * 4;
-                    result[backIdx + 0] = (byte)(Math.Min(result[backIdx + 0], dtop[topIdx + 0]) * d);
-                    result[backIdx + 1] = (byte)(Math.Min(result[backIdx + 1], dtop[topIdx + 1]) * d);
-                    result[backIdx + 2] = (byte)(Math.Min(result[backIdx + 2], dtop[topIdx + 2]) * d);
+                    result[backIdx + 0] = (byte)(result[backIdx + 0] + (Math.Min(result[backIdx + 0], dtop[topIdx + 0]) - result[backIdx + 0]) * d);
+                    result[backIdx + 1] = (byte)(result[backIdx + 1] + (Math.Min(result[backIdx + 1], dtop[topIdx + 1]) - result[backIdx + 1]) * d);
+                    result[backIdx + 2] = (byte)(result[backIdx + 2] + (Math.Min(result[backIdx + 2], dtop[topIdx + 2]) - result[backIdx + 2]) * d);
                 }
             });
 
@@ -701,9 +701,9 @@ namespace syreMex.PresetEffects
                 {
                     int backIdx = (h * backW + w) * 4;
                     int topIdx = (h * topW + w) * 4;
-                    result[backIdx + 0] = (byte)(Math.Max(result[backIdx + 0], dtop[topIdx + 0]) * d);
-                    result[backIdx + 1] = (byte)(Math.Max(result[backIdx + 1], dtop[topIdx + 1]) * d);
-                    result[backIdx + 2] = (byte)(Math.Max(result[backIdx + 2], dtop[topIdx + 2]) * d);
+                    result[backIdx + 0] = (byte)(result[backIdx + 0] + (Math.Max(result[backIdx + 0], dtop[topIdx + 0]) - result[backIdx + 0]) * d);
+                    result[backIdx + 1] = (byte)(result[backIdx + 1] + (Math.Max(result[backIdx + 1], dtop[topIdx + 1]) - result[backIdx + 1]) * d);
+                    result[backIdx + 2] = (byte)(result[backIdx + 2] + (Math.Max(result[backIdx + 2], dtop[topIdx + 2]) - result[backIdx + 2]) * d);
                 }
             });
 
