@@ -211,9 +211,14 @@ namespace syreMex.PresetEffects
                 }
                 else
                 {
+                    float nphase = RotateMinMinusMaxTwice(phase);
+                    int search = Array.FindLastIndex(remap, x => x.Phase <= nphase);
+
+                    if (search == -1) search = remap.Length - 2;
+
                     using(Graphics gp = Graphics.FromImage(image))
                     {
-                        gp.Clear(remap[0].Color);
+                        gp.Clear(GetColor(remap[search], remap[search + 1], nphase));
                     }
                 }
 
