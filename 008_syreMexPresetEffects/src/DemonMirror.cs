@@ -218,7 +218,7 @@ namespace syreMex.PresetEffects
 
                         Bitmap now = null;
                         Bitmap next = null;
-                        if (times > 2)
+                        if (times > 1)
                         {
                             now = track.GetImage(cursor - times, false).Image;
                             times--;
