@@ -261,7 +261,8 @@ namespace syreMex.PresetEffects
                                     if (i > 0 && ny == 0)
                                     {
                                         int co = 1;
-                                        while ((ny = (float)p11.Turbulence(div * (i + co), octave) * amp) != 0) co++;
+                                        while ((ny = (float)p11.Turbulence(div * (i + co), octave)) == 0 && i + co < length) co++;
+                                        ny *= amp;
 
                                         PointF np = bm.GetPoint(i, (float)Plugin.Utils.PluginUtils.CalcParameter(0, (double)((float)p11.Turbulence(div * (i - 1), octave) * amp), co + 1, ny, (co + 1) / 2));
 
@@ -293,11 +294,11 @@ namespace syreMex.PresetEffects
 
                                         RectangleF newRectangle = AddBranch(g, pen, bm, expand, ba * Math.Sign(Math.Atan2((double)ny, 1)), new PointF(i, ny), bamp, bran, bldr, octave, bll, rand.Next(), (int)(bld * rand.NextDouble()), 1);
 
-                                        maxX = Util.Max(maxX, newRectangle.Bottom);
-                                        minX = Util.Min(minX, newRectangle.Top);
+                                        maxX = Util.Max(maxX, newRectangle.Right);
+                                        minX = Util.Min(minX, newRectangle.Left);
 
-                                        maxY = Util.Max(maxY, newRectangle.Right);
-                                        minY = Util.Min(minY, newRectangle.Left);
+                                        maxY = Util.Max(maxY, newRectangle.Bottom);
+                                        minY = Util.Min(minY, newRectangle.Top);
                                         pen.Width = w;
                                     }
                                     #endregion
@@ -515,7 +516,8 @@ namespace syreMex.PresetEffects
                         if (i > 0 && ny == 0)
                         {
                             int co = 1;
-                            while ((ny = (float)dim.Turbulence(div * (i + co), oct) * amp) != 0) co++;
+                            while ((ny = (float)dim.Turbulence(div * (i + co), oct)) == 0 && i + co < length) co++;
+                            ny *= amp;
 
                             PointF np = m.GetPoint(i, (float)Plugin.Utils.PluginUtils.CalcParameter(0, (double)((float)dim.Turbulence(div * (i - 1), oct) * amp), co + 1, ny, (co + 1) / 2));
 
@@ -547,11 +549,11 @@ namespace syreMex.PresetEffects
 
                             RectangleF newRectangle = AddBranch(g, pen, m, nx, angle * Math.Sign(Math.Atan2((double)ny, 1)), new PointF(i, ny), amp * att, brf, att, oct, length, dimRand.Next(), (int)(branch * dimRand.NextDouble()), now + 1);
 
-                            maxX = Util.Max(maxX, newRectangle.Bottom);
-                            minX = Util.Min(minX, newRectangle.Top);
+                            maxX = Util.Max(maxX, newRectangle.Right);
+                            minX = Util.Min(minX, newRectangle.Left);
 
-                            maxY = Util.Max(maxY, newRectangle.Right);
-                            minY = Util.Min(minY, newRectangle.Left);
+                            maxY = Util.Max(maxY, newRectangle.Bottom);
+                            minY = Util.Min(minY, newRectangle.Top);
                             pen.Width = w;
                         }
                     }
