@@ -36,7 +36,7 @@ namespace syreMex.PresetEffects
                     }
                     else
                     {
-                        dstAlpha = (int)Math.Round(255d / point.Timelimit / 2d * -(point.Now - point.Timelimit) * 2d, 0, MidpointRounding.ToEven);
+                        dstAlpha = (int)Math.Round(255d / point.Timelimit * -(point.Now - point.Timelimit) * 2d, 0, MidpointRounding.ToEven);
                         darken = true;
                     }
 
