@@ -55,8 +55,9 @@ namespace syreMex.PresetEffects
 				if(data != null)
 				{
 					using(MemoryStream ms = new MemoryStream(data))
+					using(Bitmap bmp = new Bitmap(ms))
                     {
-                        return new Bitmap(ms);
+                        return new Bitmap(bmp);
                     }
 				}
 				else
