@@ -142,7 +142,7 @@ namespace syreMex.PresetEffects
 
             #endregion
 
-            if (size > 0 || line)
+            if (size != 0 || line)
             {
                 #region 膨張
 
@@ -274,7 +274,7 @@ namespace syreMex.PresetEffects
         /// <returns>エフェクトが適用された音声</returns>
         public byte[] ProcessingAudio(byte[] audio, IEffectProperty[] property)
         {
-            throw new NotSupportedException();
+            return audio;
         }
 
         /// <summary>
