@@ -35,7 +35,7 @@ namespace syreMex.PresetEffects
                         dx = x + r.Next(-zone, zone);
                     }
 
-                    if(dy != y && dx != x)
+                    if(dy != y || dx != x)
                     {
                         int pos = (y * width + x) << 2;
                         int dpos = (dy * width + dx) << 2;
@@ -81,7 +81,7 @@ namespace syreMex.PresetEffects
                         {
                             SwapNull(data, ((y * width + x) << 2));
                         }
-                        else if(dy != y && dx != x)
+                        else if(dy != y || dx != x)
                         {
                             int pos = (y * width + x) << 2;
                             int dpos = (dy * width + dx) << 2;
