@@ -50,6 +50,7 @@ namespace syreMex.PresetEffects
 				
 				for(int p = 0;p < temp.Length;p++)
 				{
+					if(p % 4 == 3) continue;
 					temp[p] = (byte)(temp[p]-(temp[p]%thr)+(thr-1));
 				}
 			
