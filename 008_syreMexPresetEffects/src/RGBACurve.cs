@@ -55,8 +55,8 @@ namespace syreMex.PresetEffects
             ColorCurveProperty[] hoge = new ColorCurveProperty[]{
                 new ColorCurveProperty("ポイント1",51,51,false),
                 new ColorCurveProperty("ポイント2",102,102,false),
-                new ColorCurveProperty("ポイント1",153,153,false),
-                new ColorCurveProperty("ポイント1",204,204,false),
+                new ColorCurveProperty("ポイント3",153,153,false),
+                new ColorCurveProperty("ポイント4",204,204,false),
             };
 
             return new IEffectProperty[]{
