@@ -241,9 +241,10 @@ namespace syreMex.PresetEffects
 			// Setting Checked with loading on keeps checkBox1_CheckedChanged from recording a
 			// second entry. This also lets undo and redo replay this method without adding new
 			// entries.
+			bool wasLoading = loading;
 			loading = true;
 			checkBox1.Checked = en;
-			loading = false;
+			loading = wasLoading;
 		}
 
 		void OnExtendMenu(object sender, EventArgs e)
