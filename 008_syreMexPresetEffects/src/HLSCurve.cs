@@ -57,20 +57,20 @@ namespace syreMex.PresetEffects
             ColorCurveProperty[] curveProperty1 = { 
                 new ColorCurveProperty("ポイント1", 72f, 72f, false), 
                 new ColorCurveProperty("ポイント2", 144f, 144f, false), 
-                new ColorCurveProperty("ポイント1", 216f, 216f, false), 
-                new ColorCurveProperty("ポイント1", 288f, 288f, false) 
+                new ColorCurveProperty("ポイント3", 216f, 216f, false), 
+                new ColorCurveProperty("ポイント4", 288f, 288f, false) 
             };
             ColorCurveProperty[] curveProperty2 = { 
                 new ColorCurveProperty("ポイント1", 51f, 51f, false), 
                 new ColorCurveProperty("ポイント2", 102f, 102f, false), 
-                new ColorCurveProperty("ポイント1", 153f, 153f, false), 
-                new ColorCurveProperty("ポイント1", 204f, 204f, false) 
+                new ColorCurveProperty("ポイント3", 153f, 153f, false), 
+                new ColorCurveProperty("ポイント4", 204f, 204f, false) 
             };
             ColorCurveProperty[] curveProperty3 = { 
                 new ColorCurveProperty("ポイント1", 51f, 51f, false), 
                 new ColorCurveProperty("ポイント2", 102f, 102f, false), 
-                new ColorCurveProperty("ポイント1", 153f, 153f, false), 
-                new ColorCurveProperty("ポイント1", 204f, 204f, false) 
+                new ColorCurveProperty("ポイント3", 153f, 153f, false), 
+                new ColorCurveProperty("ポイント4", 204f, 204f, false) 
             };
 
             return (new IEffectProperty[] { 
