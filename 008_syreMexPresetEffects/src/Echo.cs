@@ -338,7 +338,7 @@ namespace syreMex.PresetEffects
         /// <returns>エフェクトが適用された音声</returns>
         public byte[] ProcessingAudio(byte[] audio, IEffectProperty[] property)
         {
-            throw new NotSupportedException();
+            return audio;
         }
 
         /// <summary>
