@@ -257,6 +257,8 @@ namespace syreMex.Plugin.Controls {
 					textBox1.Text = label4.Text = rotate.ToString();
 					textBox2.Text = label5.Text = angle.ToString();
 				}
+				label4.Text = rotate.ToString();
+				label5.Text = angle.ToString();
 				SetProperty(new RadianFProperty(n, rotate, angle));
 				label4.Visible = true;
 				textBox1.Visible = false;
@@ -272,6 +274,9 @@ namespace syreMex.Plugin.Controls {
 		}
 
 		private void _MouseClick(object sender, MouseEventArgs e) {
+			if (moved) {
+				return;
+			}
 			textBox1.Visible = true;
 			label4.Visible = false;
 			textBox2.Visible = true;
