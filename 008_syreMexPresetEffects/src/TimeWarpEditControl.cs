@@ -145,6 +145,10 @@ namespace syreMex.PresetEffects
 
 		private void label2_MouseClick(object sender, MouseEventArgs e)
 		{
+			if (moved)
+			{
+				return;
+			}
 			textBox1.Visible = true;
 			label2.Visible = false;
 		}
