@@ -310,6 +310,10 @@ namespace syreMex._3DUtils
 
         private void label2_MouseClick(object sender, MouseEventArgs e)
         {
+            if (moved)
+            {
+                return;
+            }
             textBox1.Visible = true;
             label2.Visible = false;
         }
