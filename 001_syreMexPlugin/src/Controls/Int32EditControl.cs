@@ -433,6 +433,10 @@ namespace syreMex.Plugin.Controls
 
         private void label2_MouseClick(object sender, MouseEventArgs e)
         {
+            if (moved)
+            {
+                return;
+            }
             this.textBox1.Visible = true;
             this.label2.Visible = false;
         }
