@@ -857,6 +857,10 @@ namespace syreMex.Plugin.Controls
         /// </summary>
         private void _MouseClick(object sender, MouseEventArgs e)
         {
+            if (moved)
+            {
+                return;
+            }
             textBox1.Text = label3.Text;
             textBox2.Text = label4.Text;
             textBox1.Visible = true;
