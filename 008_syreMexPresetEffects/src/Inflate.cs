@@ -142,7 +142,7 @@ namespace syreMex.PresetEffects
 
             #endregion
 
-            if (size != 0 || line)
+            if (size > 0 || line)
             {
                 #region 膨張
 
