@@ -50,6 +50,18 @@ namespace syreMex.Tests
 			}
 		}
 
+		// 小数の角度のキーフレームは整数の角度に変換して持つ (小数点以下は切り捨て)
+		[Fact]
+		public void RadianTakesFloatingPointKeyFrames()
+		{
+			using (RadianEditControl c = new RadianEditControl("角度"))
+			{
+				c.SetDefaultProperty(new RadianProperty("角度", 0, 0));
+				c.SetKeyFrames(new[] { Key(0, KeyFrameType.Fixed, new RadianFProperty("角度", 1, 30.5f)) });
+				Assert.Equal(390, c.GetProperty(0).Value);
+			}
+		}
+
 		// キーフレームがあっても値は描画するフレームそのもの
 		[Fact]
 		public void CursorPointGivesTheFrame()

@@ -169,6 +169,27 @@ namespace syreMex.Tests
             ["ColorKey"] = K("edge", "", (i, o) => { Assert.Equal(0, At(o, 0, 0).A); Assert.Equal(255, At(o, 15, 0).A); }),
         };
 
+        // 既定とは別の設定での規則: エフェクトのクラス名 → 入力、設定、確認
+        static readonly Dictionary<string, Case> Rules = new Dictionary<string, Case>
+        {
+            // 比較(明) を半分だけ混ぜても白い画素は暗くならない
+            ["Blend"] = K("edge", "--track %grey ブレンド=1 ブレンドモード=16 ブレンド率=50", (i, o) => Assert.True(At(o, 15, 0).R > 128, At(o, 15, 0).ToString())),
+            // 入力がゼロなら初期位相 (0) の色、カラー1 の赤で塗る
+            ["ColorRemap"] = K("tones", "入力=8", (i, o) => Assert.Equal(Color.Red.ToArgb(), At(o, 8, 8).ToArgb())),
+            // 不透明度は段にしない: 透明な画素は透明なまま
+            ["Posterization"] = K("blob", "閾値=4", (i, o) => Assert.Equal(0, At(o, 0, 0).A)),
+        };
+
+        public static IEnumerable<object[]> RuleNames => Rules.Keys.Select(k => new object[] { k });
+
+        [Theory, MemberData(nameof(RuleNames))]
+        public void EffectKeepsItsRule(string fx)
+        {
+            Case c = Rules[fx];
+            Run(fx, c.Input, c.Args, out Bitmap o);
+            c.Check(Make(c.Input), o);
+        }
+
         public static IEnumerable<object[]> Names => Cases.Keys.Select(k => new object[] { k });
         public static IEnumerable<object[]> MultiThreadNames => Cases.Where(c => c.Value.MT).Select(c => new object[] { c.Key });
 
@@ -206,10 +227,13 @@ namespace syreMex.Tests
             Assert.Equal(Argb(Make("grad")), Argb(o));
         }
 
-        [Fact]
-        public void AudioVolumeScalesSamples()
+        // 100 を超えると大きくし、short の範囲に収める
+        [Theory]
+        [InlineData(50, new short[] { 500, -1000, 2, 10000 })]
+        [InlineData(200, new short[] { 2000, -4000, 6, short.MaxValue })]
+        public void AudioVolumeScalesSamples(int volume, short[] expected)
         {
-            short[] samples = { 1000, -2000, 3, 0 };
+            short[] samples = { 1000, -2000, 3, 20000 };
             string input = Path.Combine(Dir, "in.wav"), output = Path.Combine(Dir, "out.wav");
             using (var w = new BinaryWriter(File.Create(input)))
             {
@@ -218,9 +242,9 @@ namespace syreMex.Tests
                 w.Write("data".ToCharArray()); w.Write(8);
                 foreach (short s in samples) w.Write(s);
             }
-            Assert.Equal(0, Program.Run(new[] { "run", Dll, "AudioVolume", input, output, "ボリューム=50" }, new StringWriter()));
+            Assert.Equal(0, Program.Run(new[] { "run", Dll, "AudioVolume", input, output, "ボリューム=" + volume }, new StringWriter()));
             byte[] data = Program.ReadWave(output, out _);
-            Assert.Equal(new short[] { 500, -1000, 2, 0 }, Enumerable.Range(0, 4).Select(k => BitConverter.ToInt16(data, k * 2)));
+            Assert.Equal(expected, Enumerable.Range(0, 4).Select(k => BitConverter.ToInt16(data, k * 2)));
         }
 
         // 003 の SampleEffect: WGL の代役を通して OpenGL で多角形を描き、4 つの頂点の色が四隅に出る

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using syreMex._2DUtils;
 using Xunit;
 
@@ -49,6 +50,27 @@ namespace syreMex.Tests
 				eg.Flush();
 				Assert.Equal(Color.FromArgb(a, r, g, b).ToArgb(), canvas.GetPixel(x, 1).ToArgb());
 				Assert.Equal(0, canvas.GetPixel(x, 0).A);
+			}
+		}
+
+		// 位置を指定して描いても変換は変わらない: 2 回とも同じ所に描き、Transform は設定した行列を返す
+		[Fact]
+		public void ExGraphicsKeepsItsTransformAcrossDraws()
+		{
+			using(Bitmap canvas = new Bitmap(6, 1))
+			using(Bitmap top = new Bitmap(1, 1))
+			{
+				top.SetPixel(0, 0, Color.Red);
+				ExGraphics eg = new ExGraphics(canvas);
+				Matrix3D m = new Matrix3D();
+				m.Translate(1, 0);
+				eg.Transform = m;
+				eg.Interpolation = false;
+				eg.DrawImage(top, new PointF(1, 0));
+				eg.DrawImage(top, new PointF(1, 0));
+				eg.Flush();
+				Assert.Single(Enumerable.Range(0, 6).Where(x => canvas.GetPixel(x, 0).A > 0));
+				Assert.Equal(m.GetPoint(1, 0), eg.Transform.GetPoint(1, 0));
 			}
 		}
 
