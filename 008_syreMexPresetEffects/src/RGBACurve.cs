@@ -52,7 +52,7 @@ namespace syreMex.PresetEffects
 
         public IEffectProperty[] GetDefaultProperty()
         {
-            ColorCurveProperty[] hoge = new ColorCurveProperty[]{
+            ColorCurveProperty[] curvePoints = new ColorCurveProperty[]{
                 new ColorCurveProperty("ポイント1",51,51,false),
                 new ColorCurveProperty("ポイント2",102,102,false),
                 new ColorCurveProperty("ポイント3",153,153,false),
@@ -60,11 +60,11 @@ namespace syreMex.PresetEffects
             };
 
             return new IEffectProperty[]{
-                new PropertyListProperty<ColorCurveProperty>("RGB",hoge),
-                new PropertyListProperty<ColorCurveProperty>("赤",hoge),
-                new PropertyListProperty<ColorCurveProperty>("緑",hoge),
-                new PropertyListProperty<ColorCurveProperty>("青",hoge),
-                new PropertyListProperty<ColorCurveProperty>("アルファ",hoge),
+                new PropertyListProperty<ColorCurveProperty>("RGB",curvePoints),
+                new PropertyListProperty<ColorCurveProperty>("赤",curvePoints),
+                new PropertyListProperty<ColorCurveProperty>("緑",curvePoints),
+                new PropertyListProperty<ColorCurveProperty>("青",curvePoints),
+                new PropertyListProperty<ColorCurveProperty>("アルファ",curvePoints),
             };
         }
 
