@@ -18,7 +18,7 @@ using syreMex.History;
 namespace syreMex.Plugin.Controls
 {
 	/// <summary>
-	/// SizeFOrPointF‚Ì•ÒW‚ğs‚¤Control‚Ì‚½‚ß‚ÌƒNƒ‰ƒX
+	/// SizeFOrPointFの編集を行うControlのためのクラス
 	/// </summary>
 	public partial class SizeFOrPointFEditControl : PropertyEditSkeleton,IPropertyEditControl,IScalingTimeline,ISynchronizeKeyFrame
 	{
@@ -53,10 +53,10 @@ namespace syreMex.Plugin.Controls
 		private bool move1, move2, moved;
 		private bool sync;
 		/// <summary>
-		/// SizeFOrPointFEditControl‚ğ‰Šú‰»‚·‚é
+		/// SizeFOrPointFEditControlを初期化する
 		/// </summary>
-		/// <param name="name">ƒvƒƒpƒeƒB–¼</param>
-		/// <param name="editType">PointF‚Ü‚½‚ÍSizeF‚Ì•ÒW‚ğ‚·‚é‚©î•ñ</param>
+		/// <param name="name">プロパティ名</param>
+		/// <param name="editType">PointFまたはSizeFの編集をするか情報</param>
 		public SizeFOrPointFEditControl(String name,SoPEditType editType)
 		{
 			this.InitializeComponent();
@@ -78,7 +78,7 @@ namespace syreMex.Plugin.Controls
 			InterpolationName3 = "スプライン";
 		}
 		/// <summary>
-		/// –¼‘OŒÅ’è“à•”—p‚Ì’l“¯Šú—p
+		/// 名前固定内部用の値同期用
 		/// </summary>
 		private bool ValueSync
 		{
@@ -102,7 +102,7 @@ namespace syreMex.Plugin.Controls
 			}
 		}
 		/// <summary>
-		/// ƒvƒƒpƒeƒB–¼‚ğæ“¾‚·‚é
+		/// プロパティ名を取得する
 		/// </summary>
 		public String PropertyName
 		{
@@ -130,7 +130,7 @@ namespace syreMex.Plugin.Controls
 			}
 		}
 		/// <summary>
-		/// “®‰æƒJ[ƒ\ƒ‹‚ª“®‚¢‚½ˆÊ’u‚É‚Ä‚Ìˆ—
+		/// 動画カーソルが動いた位置にての処理
 		/// </summary>
 		public override int CursorPoint
 		{
@@ -164,10 +164,10 @@ namespace syreMex.Plugin.Controls
 		}
 
 		/// <summary>
-		/// ‘w‚É“K‚µ‚½ƒvƒƒpƒeƒB‚ğ•Ô‚·
+		/// 層に適したプロパティを返す
 		/// </summary>
-		/// <param name="index">‘w”Ô†</param>
-		/// <returns>ƒvƒƒpƒeƒB</returns>
+		/// <param name="index">層番号</param>
+		/// <returns>プロパティ</returns>
 		public IEffectProperty GetProperty(int index)
 		{
 			KeyFrame frame = this.GetKeyFrame(index);
@@ -480,9 +480,9 @@ namespace syreMex.Plugin.Controls
 			}
 		}
 		/// <summary>
-		/// ƒvƒƒpƒeƒB‚Ì‚”’l‚ğİ’è‚·‚é
+		/// プロパティの数値を設定する
 		/// </summary>
-		/// <param name="property">”’l‚Ìİ’è</param>
+		/// <param name="property">数値の設定</param>
 		public void SetDefaultProperty(IEffectProperty property)
 		{
 			// Accepts either the PointProperty or PointFProperty form (SizeProperty or
@@ -512,9 +512,9 @@ namespace syreMex.Plugin.Controls
 			}
 		}
 		/// <summary>
-		/// ƒLƒ[ƒtƒŒ[ƒ€‚ğİ’è‚·‚é
+		/// キーフレームを設定する
 		/// </summary>
-		/// <param name="frames">ƒLƒ[ƒtƒŒ[ƒ€</param>
+		/// <param name="frames">キーフレーム</param>
 		public override void SetKeyFrames(KeyFrame[] frames)
 		{
 			// Converts in place, so the caller's KeyFrame objects get their Property replaced; the
