@@ -15,7 +15,7 @@ namespace syreMex._3DUtils
 {
     public partial class VertexEditControl : ExtendableEditControl, IPropertyEditControl, IExtendEvent, IScalingTimeline, ISynchronizeKeyFrame
     {
-        #region 
+        #region コンストラクタ
         
 
         public VertexEditControl(string name, string xName, string yName, string zName)

@@ -16,7 +16,7 @@ namespace syreMex._3DUtils
 {
     public partial class VertexRotationEditControl : ExtendableEditControl, IPropertyEditControl, IExtendEvent, IScalingTimeline, ISynchronizeKeyFrame
     {
-        #region f@
+        #region フィールド
 
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace syreMex._3DUtils
 
         #endregion
 
-        #region 
+        #region コンストラクタ
         
 
         public VertexRotationEditControl(string name, string xName, string yName, string zName)
