@@ -6,14 +6,12 @@ namespace syreMex._3DUtils
 	/// </summary>
 	public enum GLFlags : uint
 	{
-		// テクスチャ比較モードの GL_NONE と同じ値 (0)
-		GL_POINTS = 0x0000,
+		GL_NONE = 0x0000,
 		Polygon = 0x0009,
 
 		DepthBufferBit = 0x00000100,
 		ColorBufferBit = 0x00004000,
-		// GetTexLevelParameter では GL_TEXTURE_WIDTH と同じ値として使われる
-		GL_TRANSFORM_BIT = 0x00001000,
+		GL_TEXTURE_WIDTH = 0x00001000,
 
 		LessOrEqual = 0x0203,
 		Greater = 0x0204,

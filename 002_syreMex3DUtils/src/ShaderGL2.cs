@@ -118,7 +118,7 @@ namespace syreMex._3DUtils
 						while(tsize2 == 0 && tsize > 64){
 							tsize/=2;
 							gl.TexImage2D(GLFlags.GL_PROXY_TEXTURE_2D,0,4,tsize,tsize,0,GLFlags.GL_RGBA,GLFlags.GL_UNSIGNED_BYTE,(byte[])null);
-							gl.GetTexLevelParameteriv(GLFlags.GL_PROXY_TEXTURE_2D,0,GLFlags.GL_TRANSFORM_BIT,ref tsize2);
+							gl.GetTexLevelParameteriv(GLFlags.GL_PROXY_TEXTURE_2D,0,GLFlags.GL_TEXTURE_WIDTH,ref tsize2);
 						}
 					}
 					if(ts <= tsize){
@@ -132,7 +132,7 @@ namespace syreMex._3DUtils
 						gl.TexParameter(GLFlags.GL_TEXTURE_2D,GLFlags.GL_TEXTURE_MIN_FILTER,GLFlags.GL_NEAREST);
 						gl.TexParameter(GLFlags.GL_TEXTURE_2D,GLFlags.GL_TEXTURE_MAG_FILTER,GLFlags.GL_NEAREST);
 						gl.TexParameter(GLFlags.GL_TEXTURE_2D,GLFlags.GL_DEPTH_TEXTURE_MODE,GLFlags.GL_LUMINANCE);
-						gl.TexParameter(GLFlags.GL_TEXTURE_2D,GLFlags.GL_TEXTURE_COMPARE_MODE,GLFlags.GL_POINTS);
+						gl.TexParameter(GLFlags.GL_TEXTURE_2D,GLFlags.GL_TEXTURE_COMPARE_MODE,GLFlags.GL_NONE);
 						gl.CopyTexSubImage2D(GLFlags.GL_TEXTURE_2D,0,0,0,0,0,s.Width,s.Height);
 						success = true;
 					}else{

@@ -29,7 +29,7 @@ namespace syreMex._3DUtils{
 				while(tsize == 0 && maxTexSize > 64){
 					maxTexSize/=2;
 					gl.TexImage2D(GLFlags.GL_PROXY_TEXTURE_2D,0,4,maxTexSize,maxTexSize,0,GLFlags.GL_RGBA,GLFlags.GL_UNSIGNED_BYTE,(byte[])null);
-					gl.GetTexLevelParameteriv(GLFlags.GL_PROXY_TEXTURE_2D,0,GLFlags.GL_TRANSFORM_BIT,ref tsize);
+					gl.GetTexLevelParameteriv(GLFlags.GL_PROXY_TEXTURE_2D,0,GLFlags.GL_TEXTURE_WIDTH,ref tsize);
 				}
 			}
 			try{
@@ -61,7 +61,7 @@ namespace syreMex._3DUtils{
 					npottMaxTexSize /= 2;
 					npottMaxTexSize -= 1;
 					gl.TexImage2D(GLFlags.GL_PROXY_TEXTURE_2D,0,4,npottMaxTexSize,npottMaxTexSize,0,GLFlags.GL_RGBA,GLFlags.GL_UNSIGNED_BYTE,(byte[])null);
-					gl.GetTexLevelParameteriv(GLFlags.GL_PROXY_TEXTURE_2D,0,GLFlags.GL_TRANSFORM_BIT,ref tsize);
+					gl.GetTexLevelParameteriv(GLFlags.GL_PROXY_TEXTURE_2D,0,GLFlags.GL_TEXTURE_WIDTH,ref tsize);
 				}
 			}
 		}
