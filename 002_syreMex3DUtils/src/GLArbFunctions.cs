@@ -17,13 +17,13 @@ namespace syreMex._3DUtils
 
 		private delegate void ShaderSource(nint handle, int count, ref string source, ref int length);
 
-		private delegate void PtrMathod(nint handle);
+		private delegate void HandleMethod(nint handle);
 
 		private delegate void GetObjectParameteriv(nint handle, GLFlags flag, ref int p);
 
 		private delegate void InfoLog(nint handle, int count, out int length, byte[] source);
 
-		private delegate void TachObject(nint handle, nint shader);
+		private delegate void AttachObject(nint handle, nint shader);
 
 		private delegate nint GetUniformLocation(nint handle, string name);
 
@@ -42,15 +42,15 @@ namespace syreMex._3DUtils
 		CreateProgramObject glCreateProgramObjectARB = null;
 		CreateShaderObject glCreateShaderObjectARB = null;
 		ShaderSource glShaderSourceARB = null;
-		PtrMathod glCompileShaderARB = null;
-		PtrMathod glDeleteObjectARB = null;
-		PtrMathod glLinkProgramARB = null;
-		PtrMathod glUseProgramObjectARB = null;
+		HandleMethod glCompileShaderARB = null;
+		HandleMethod glDeleteObjectARB = null;
+		HandleMethod glLinkProgramARB = null;
+		HandleMethod glUseProgramObjectARB = null;
 
 		GetObjectParameteriv glGetObjectParameterivARB = null;
 		InfoLog glGetInfoLogARB = null;
 
-		TachObject glAttachObjectARB = null;
+		AttachObject glAttachObjectARB = null;
 		GetUniformLocation glGetUniformLocationARB = null;
 
 		Uniformf glUniform1fvARB = null;
@@ -84,13 +84,13 @@ namespace syreMex._3DUtils
 				glCreateProgramObjectARB = (CreateProgramObject)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glCreateProgramObjectARB"), typeof(CreateProgramObject));
 				glCreateShaderObjectARB = (CreateShaderObject)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glCreateShaderObjectARB"), typeof(CreateShaderObject));
 				glShaderSourceARB = (ShaderSource)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glShaderSourceARB"), typeof(ShaderSource));
-				glCompileShaderARB = (PtrMathod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glCompileShaderARB"), typeof(PtrMathod));
-				glDeleteObjectARB = (PtrMathod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glDeleteObjectARB"), typeof(PtrMathod));
-				glLinkProgramARB = (PtrMathod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glLinkProgramARB"), typeof(PtrMathod));
-				glUseProgramObjectARB = (PtrMathod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glUseProgramObjectARB"), typeof(PtrMathod));
+				glCompileShaderARB = (HandleMethod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glCompileShaderARB"), typeof(HandleMethod));
+				glDeleteObjectARB = (HandleMethod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glDeleteObjectARB"), typeof(HandleMethod));
+				glLinkProgramARB = (HandleMethod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glLinkProgramARB"), typeof(HandleMethod));
+				glUseProgramObjectARB = (HandleMethod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glUseProgramObjectARB"), typeof(HandleMethod));
 				glGetObjectParameterivARB = (GetObjectParameteriv)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glGetObjectParameterivARB"), typeof(GetObjectParameteriv));
 				glGetInfoLogARB = (InfoLog)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glGetInfoLogARB"), typeof(InfoLog));
-				glAttachObjectARB = (TachObject)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glAttachObjectARB"), typeof(TachObject));
+				glAttachObjectARB = (AttachObject)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glAttachObjectARB"), typeof(AttachObject));
 				glGetUniformLocationARB = (GetUniformLocation)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glGetUniformLocationARB"), typeof(GetUniformLocation));
 				glUniform1fvARB = (Uniformf)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glUniform1fvARB"), typeof(Uniformf));
 				glUniform2fvARB = (Uniformf)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glUniform2fvARB"), typeof(Uniformf));

@@ -71,7 +71,7 @@ namespace syreMex._3DUtils
 			if(hDC != IntPtr.Zero)
 			{
 				wgl.SwapBuffers(hDC);//initialize
-				PIXELFORMATDESCRIPTOR pixfmt = GetPixelFromatDescripter();
+				PIXELFORMATDESCRIPTOR pixfmt = GetPixelFormatDescriptor();
 
 				if (multiSampling)
 				{
@@ -205,7 +205,7 @@ namespace syreMex._3DUtils
 		/// <summary>
 		/// Builds the pixel format descriptor.
 		/// </summary>
-		PIXELFORMATDESCRIPTOR GetPixelFromatDescripter()
+		PIXELFORMATDESCRIPTOR GetPixelFormatDescriptor()
 		{
 			PIXELFORMATDESCRIPTOR result = new PIXELFORMATDESCRIPTOR(1);
 			result.dwFlags = PFD_DOUBLEBUFFER | PFD_SUPPORT_OPENGL | PFD_DRAW_TO_WINDOW;

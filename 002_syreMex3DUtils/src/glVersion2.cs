@@ -18,13 +18,13 @@ namespace syreMex._3DUtils
 
 		private delegate void ShaderSourceDelegate(nint handle, int count, ref string source, ref int length);
 
-		private delegate void PtrMathod(nint handle);
+		private delegate void HandleMethod(nint handle);
 
 		private delegate void Getiv(nint handle, GLFlags flag, ref int p);
 
 		private delegate void InfoLog(nint handle, int count, out int length, byte[] source);
 
-		private delegate void TachObject(nint handle, nint shader);
+		private delegate void AttachObject(nint handle, nint shader);
 
 		private delegate nint GetUniformLocationDelegate(nint handle, string name);
 
@@ -42,18 +42,18 @@ namespace syreMex._3DUtils
 		CreateProgramObject glCreateProgram = null;
 		CreateShaderObject glCreateShader = null;
 		ShaderSourceDelegate glShaderSource = null;
-		PtrMathod glCompileShader = null;
-		PtrMathod glDeleteShader = null;
-		PtrMathod glDeleteProgram = null;
-		PtrMathod glLinkProgram = null;
-		PtrMathod glUseProgram = null;
+		HandleMethod glCompileShader = null;
+		HandleMethod glDeleteShader = null;
+		HandleMethod glDeleteProgram = null;
+		HandleMethod glLinkProgram = null;
+		HandleMethod glUseProgram = null;
 
 		Getiv glGetShaderiv = null;
 		Getiv glGetProgramiv = null;
 		InfoLog glGetShaderInfoLog = null;
 		InfoLog glGetProgramInfoLog = null;
 
-		TachObject glAttachShader = null;
+		AttachObject glAttachShader = null;
 		GetUniformLocationDelegate glGetUniformLocation = null;
 
 		Uniformf glUniform1fv = null;
@@ -87,18 +87,18 @@ namespace syreMex._3DUtils
 				glCreateProgram = (CreateProgramObject)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glCreateProgram"), typeof(CreateProgramObject));
 				glCreateShader = (CreateShaderObject)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glCreateShader"), typeof(CreateShaderObject));
 				glShaderSource = (ShaderSourceDelegate)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glShaderSource"), typeof(ShaderSourceDelegate));
-				glCompileShader = (PtrMathod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glCompileShader"), typeof(PtrMathod));
-				glDeleteShader = (PtrMathod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glDeleteShader"), typeof(PtrMathod));
-				glDeleteProgram = (PtrMathod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glDeleteProgram"), typeof(PtrMathod));
-				glLinkProgram = (PtrMathod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glLinkProgram"), typeof(PtrMathod));
-				glUseProgram = (PtrMathod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glUseProgram"), typeof(PtrMathod));
+				glCompileShader = (HandleMethod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glCompileShader"), typeof(HandleMethod));
+				glDeleteShader = (HandleMethod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glDeleteShader"), typeof(HandleMethod));
+				glDeleteProgram = (HandleMethod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glDeleteProgram"), typeof(HandleMethod));
+				glLinkProgram = (HandleMethod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glLinkProgram"), typeof(HandleMethod));
+				glUseProgram = (HandleMethod)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glUseProgram"), typeof(HandleMethod));
 
 				glGetShaderiv = (Getiv)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glGetShaderiv"), typeof(Getiv));
 				glGetProgramiv = (Getiv)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glGetProgramiv"), typeof(Getiv));
 				glGetShaderInfoLog = (InfoLog)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glGetShaderInfoLog"), typeof(InfoLog));
 				glGetProgramInfoLog = (InfoLog)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glGetProgramInfoLog"), typeof(InfoLog));
 
-				glAttachShader = (TachObject)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glAttachShader"), typeof(TachObject));
+				glAttachShader = (AttachObject)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glAttachShader"), typeof(AttachObject));
 				glGetUniformLocation = (GetUniformLocationDelegate)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glGetUniformLocation"), typeof(GetUniformLocationDelegate));
 
 				glUniform1fv = (Uniformf)Marshal.GetDelegateForFunctionPointer(wgl.GetProcAddress("glUniform1fv"), typeof(Uniformf));
