@@ -328,8 +328,8 @@ namespace syreMex.PresetEffects
                     double rate = Math.Sqrt(((x - centerX) * (x - centerX)) + ((y - centerY) * (y - centerY)));
                     double extent = Math.Atan2(y - centerY, x - centerX);
 
-                    double sin = Math.Cos(extent);
-                    double cos = Math.Sin(extent);
+                    double cos = Math.Cos(extent);
+                    double sin = Math.Sin(extent);
 
                     int radius = (int)(zone * rate * 0.1);
                     if (radius > 1)
@@ -337,8 +337,8 @@ namespace syreMex.PresetEffects
                         count = posMinus = posSum = sum = power = 0;
                         for (int r = -radius; r < 1; r += quality)
                         {
-                            int srcX = (int)((rate + r) * sin + centerX);
-                            int srcY = (int)((rate + r) * cos + centerY);
+                            int srcX = (int)((rate + r) * cos + centerX);
+                            int srcY = (int)((rate + r) * sin + centerY);
 
                             if (srcX > -1 && srcX < imageWidth && srcY > -1 && srcY < imageHeight)
                             {
