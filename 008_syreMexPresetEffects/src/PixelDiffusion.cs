@@ -72,14 +72,14 @@ namespace syreMex.PresetEffects
                     int dy = y + r.Next(-zone, zone);
                     if(dy < 0 || dy >= height)
                     {
-                        SwapNull(data, ((y * width + x) << 2));
+                        ClearPixel(data, ((y * width + x) << 2));
                     }
                     else
                     {
                         int dx = x + r.Next(-zone, zone);
                         if(dx < 0 || dx >= width)
                         {
-                            SwapNull(data, ((y * width + x) << 2));
+                            ClearPixel(data, ((y * width + x) << 2));
                         }
                         else if(dy != y || dx != x)
                         {
@@ -118,7 +118,7 @@ namespace syreMex.PresetEffects
             data[dpos + 3] = t;
         }
 
-        static void SwapNull(byte[] data, int pos)
+        static void ClearPixel(byte[] data, int pos)
         {
             data[pos] = 0;
             data[pos + 1] = 0;
