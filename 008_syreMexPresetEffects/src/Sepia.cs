@@ -82,7 +82,7 @@ namespace syreMex.PresetEffects
             Graphics g = Graphics.FromImage(r);
             if (oppa != 100)g.DrawImage(image, new Point());
             this.ia.ClearColorMatrix();
-            this.cm.Matrix33 = ((float)oppa / 100f);
+            this.cm.Matrix33 = (oppa / 100f);
             this.ia.SetColorMatrix(this.cm);
             g.DrawImage(image, new Rectangle(0, 0, r.Width, r.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, this.ia);
             g.Dispose();

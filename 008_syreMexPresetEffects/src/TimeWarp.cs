@@ -254,7 +254,7 @@ namespace syreMex.PresetEffects
 														matrix.Matrix33 = alstep * (steps - k);
 														attrib.SetColorMatrix(matrix);
 														// 絵を描画
-														AnchorImage im = track.GetImage((int)fp - k, e);
+														AnchorImage im = track.GetImage(fp - k, e);
 														try
 														{
 															g2.DrawImage(im.Image, new System.Drawing.Rectangle(new System.Drawing.Point(), original), 0, 0, original.Width, original.Height, System.Drawing.GraphicsUnit.Pixel, attrib);
@@ -277,7 +277,7 @@ namespace syreMex.PresetEffects
 															// 適用する色調のアルファ
 															bs.Add(new KeyValuePair<float, Bitmap>(
 																alstep * (steps - k),
-																track.GetImage((int)fp - k, e).Image
+																track.GetImage(fp - k, e).Image
 															));
 														}
 													}
@@ -301,11 +301,11 @@ namespace syreMex.PresetEffects
 												{
 													for (int k = steps + 1; k <= 0; k++)
 													{
-														if (track.EndPoint >= fp - track.MediaPosition && track.StartPoint <= (int)fp + k - track.MediaPosition)
+														if (track.EndPoint >= fp - track.MediaPosition && track.StartPoint <= fp + k - track.MediaPosition)
 														{
 															matrix.Matrix33 = alstep * (k - steps);
 															attrib.SetColorMatrix(matrix);
-															AnchorImage im3 = track.GetImage((int)fp + k, e);
+															AnchorImage im3 = track.GetImage(fp + k, e);
 															try
 															{
 																g2.DrawImage(im3.Image, new System.Drawing.Rectangle(new System.Drawing.Point(), original), 0, 0, original.Width, original.Height, System.Drawing.GraphicsUnit.Pixel, attrib);
@@ -324,11 +324,11 @@ namespace syreMex.PresetEffects
 													List<KeyValuePair<float, Bitmap>> bs = new List<KeyValuePair<float, Bitmap>>();
 													for (int k = steps + 1; k <= 0; k++)
 													{
-														if (track.EndPoint >= fp - track.MediaPosition && track.StartPoint <= (int)fp + k - track.MediaPosition)
+														if (track.EndPoint >= fp - track.MediaPosition && track.StartPoint <= fp + k - track.MediaPosition)
 														{
 															bs.Add(new KeyValuePair<float, Bitmap>(
 																alstep * (k - steps),
-																track.GetImage((int)fp + k, e).Image
+																track.GetImage(fp + k, e).Image
 															));
 														}
 													}
