@@ -730,18 +730,17 @@ namespace syreMex.Plugin.Controls
             type.Click += new EventHandler(キーフレームタイプの変更_Click);
             delete.Click += new EventHandler(キーフレームの削除_Click);
             point.ContextMenuStrip = new ContextMenuStrip();
-            // Copy, cut and paste items are added only if SetCopyMethod has already run; the
-            // variable add holds the cut item.
+            // Copy, cut and paste items are added only if SetCopyMethod has already run.
             if (cloneable)
             {
                 ToolStripMenuItem copy = new ToolStripMenuItem("キーフレームのコピー(&C)");
-                ToolStripMenuItem add = new ToolStripMenuItem("キーフレームの切り取り(&T)");
+                ToolStripMenuItem cut = new ToolStripMenuItem("キーフレームの切り取り(&T)");
                 ToolStripMenuItem paste = new ToolStripMenuItem("キーフレームの貼り付け(&P)");
                 copy.Click += new EventHandler(キーフレームのコピー_Click);
-                add.Click += new EventHandler(キーフレームの切り取り_Click);
+                cut.Click += new EventHandler(キーフレームの切り取り_Click);
                 paste.Click += new EventHandler(キーフレームの貼り付け_Click);
 
-                point.ContextMenuStrip.Items.AddRange(new ToolStripItem[] { type, new ToolStripSeparator(), copy, add, new ToolStripSeparator(), paste, delete });
+                point.ContextMenuStrip.Items.AddRange(new ToolStripItem[] { type, new ToolStripSeparator(), copy, cut, new ToolStripSeparator(), paste, delete });
             }
             else
             {
