@@ -147,7 +147,7 @@ namespace syreMex.PresetEffects
                 remap = tmp.ToArray();
                 
                 #endregion
-                #region ココ
+                #region 色の置き換え
 
                 Action<int> act = null;
 
