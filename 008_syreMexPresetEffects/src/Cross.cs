@@ -98,7 +98,7 @@ namespace syreMex.PresetEffects
 			int layer = 0;
 			int blend = 0;
 			Vertex rgb = new Vertex();
-			bool fast = false;
+			bool interpolate = false;
 			for (int i = 0; i < property.Length; i++) {
 				switch (property[i].PropertyName) {
 					case "閾値":
@@ -129,7 +129,7 @@ namespace syreMex.PresetEffects
 						blend = ((SelectableProperty)property[i]).TypeSafeValue;
 						break;
 					case "高速モード":
-						fast = !((BooleanProperty)property[i]).TypeSafeValue;
+						interpolate = !((BooleanProperty)property[i]).TypeSafeValue;
 						break;
 				}
 			}
@@ -255,8 +255,8 @@ namespace syreMex.PresetEffects
 							PixelFormat.Format32bppArgb);
 						//マルチスレッドの場合(1.0.0.3)
 						if (ho.MultiThread) {
-							byte[] normalDE = DirectionalBlurMT(d, range, angle, lineDE.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalDC = DirectionalBlurMT(d, range, angle + (90F), lineDC.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
+							byte[] normalDE = DirectionalBlurMT(d, range, angle, lineDE.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalDC = DirectionalBlurMT(d, range, angle + (90F), lineDC.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
 							Marshal.Copy(s.Scan0, d, 0, d.Length);
 							if (layer == 0) {
 								byte[] normal = new byte[d.Length];
@@ -270,8 +270,8 @@ namespace syreMex.PresetEffects
 								Marshal.Copy(d, 0, s.Scan0, normalDE.Length);
 							}
 						} else { //シングルスレッドの場合
-							byte[] normalDE = DirectionalBlur(d, range, angle, lineDE.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalDC = DirectionalBlur(d, range, angle + (90F), lineDC.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
+							byte[] normalDE = DirectionalBlur(d, range, angle, lineDE.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalDC = DirectionalBlur(d, range, angle + (90F), lineDC.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
 							Marshal.Copy(s.Scan0, d, 0, d.Length);
 							if (layer == 0) {
 								byte[] normal = new byte[d.Length];
@@ -428,9 +428,9 @@ namespace syreMex.PresetEffects
 							PixelFormat.Format32bppArgb);
 						//マルチスレッドの場合(1.0.0.3)
 						if (ho.MultiThread) {
-							byte[] normalDE = DirectionalBlurMT(d, range, angle, lineDE2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalDC = DirectionalBlurMT(d, range, angle + (60F), lineDC2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalZX = DirectionalBlurMT(d, range, angle + (120F), lineZX2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
+							byte[] normalDE = DirectionalBlurMT(d, range, angle, lineDE2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalDC = DirectionalBlurMT(d, range, angle + (60F), lineDC2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalZX = DirectionalBlurMT(d, range, angle + (120F), lineZX2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
 							Marshal.Copy(s.Scan0, d, 0, d.Length);
 							if (layer == 0) {
 								byte[] normal = new byte[d.Length];
@@ -446,9 +446,9 @@ namespace syreMex.PresetEffects
 								Marshal.Copy(d, 0, s.Scan0, normalDE.Length);
 							}
 						} else { //シングルスレッドの場合
-							byte[] normalDE = DirectionalBlur(d, range, angle, lineDE2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalDC = DirectionalBlur(d, range, angle + (60F), lineDC2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalZX = DirectionalBlur(d, range, angle + (120F), lineZX2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
+							byte[] normalDE = DirectionalBlur(d, range, angle, lineDE2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalDC = DirectionalBlur(d, range, angle + (60F), lineDC2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalZX = DirectionalBlur(d, range, angle + (120F), lineZX2.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
 							Marshal.Copy(s.Scan0, d, 0, d.Length);
 							if (layer == 0) {
 								byte[] normal = new byte[d.Length];
@@ -639,10 +639,10 @@ namespace syreMex.PresetEffects
 							PixelFormat.Format32bppArgb);
 						//マルチスレッドの場合(1.0.0.3)
 						if (ho.MultiThread) {
-							byte[] normalDE = DirectionalBlurMT(d, range, angle, lineDE3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalDC = DirectionalBlurMT(d, range, angle + (45F), lineDC3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalDX = DirectionalBlurMT(d, range, angle + (90F), lineDX3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalDZ = DirectionalBlurMT(d, range, angle + (135F), lineDZ3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
+							byte[] normalDE = DirectionalBlurMT(d, range, angle, lineDE3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalDC = DirectionalBlurMT(d, range, angle + (45F), lineDC3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalDX = DirectionalBlurMT(d, range, angle + (90F), lineDX3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalDZ = DirectionalBlurMT(d, range, angle + (135F), lineDZ3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
 							Marshal.Copy(s.Scan0, d, 0, d.Length);
 							if (layer == 0) {
 								byte[] normal = new byte[d.Length];
@@ -660,10 +660,10 @@ namespace syreMex.PresetEffects
 								Marshal.Copy(d, 0, s.Scan0, normalDE.Length);
 							}
 						} else { //シングルスレッドの場合
-							byte[] normalDE = DirectionalBlur(d, range, angle, lineDE3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalDC = DirectionalBlur(d, range, angle + (45F), lineDC3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalDX = DirectionalBlur(d, range, angle + (90F), lineDX3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
-							byte[] normalDZ = DirectionalBlur(d, range, angle + (135F), lineDZ3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, fast);
+							byte[] normalDE = DirectionalBlur(d, range, angle, lineDE3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalDC = DirectionalBlur(d, range, angle + (45F), lineDC3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalDX = DirectionalBlur(d, range, angle + (90F), lineDX3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
+							byte[] normalDZ = DirectionalBlur(d, range, angle + (135F), lineDZ3.ToArray(), width, height, alpha, (float)rgb.X, (float)rgb.Y, (float)rgb.Z, interpolate);
 							Marshal.Copy(s.Scan0, d, 0, d.Length);
 							if (layer == 0) {
 								byte[] normal = new byte[d.Length];
