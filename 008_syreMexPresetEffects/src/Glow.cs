@@ -88,7 +88,7 @@ namespace syreMex.PresetEffects {
 		
 		public Bitmap ProcessingImage(Bitmap image, IEffectProperty[] property) {
 			#region Initialize
-			int range = 0, mask = 1, strength = 0, select = 0;
+			int range = 0, quality = 1, strength = 0, select = 0;
 			Vertex color = new Vertex();
 			int blend = 0;
 			
@@ -110,7 +110,7 @@ namespace syreMex.PresetEffects {
 						blend = ((SelectableProperty)property[i]).TypeSafeValue;
 						break;
 					case "高速モード":
-						mask = ((BooleanProperty)property[i]).TypeSafeValue  ? 2 : 1;
+						quality = ((BooleanProperty)property[i]).TypeSafeValue  ? 2 : 1;
 						break;
 				}
 			}
@@ -120,9 +120,9 @@ namespace syreMex.PresetEffects {
 				if (select == 0) {
 					rect = (Bitmap)image.Clone();
 					if (ho.MultiThread)
-						over = BlurMT.GaussianBlur(image, range, mask);
+						over = BlurMT.GaussianBlur(image, range, quality);
 					else
-						over = Blur.GaussianBlur(image, range, mask);
+						over = Blur.GaussianBlur(image, range, quality);
 					
 					if (color.X != 100 || color.Y != 100 || color.Z != 100) {
 						BitmapData dat = over.LockBits(new Rectangle(Point.Empty, over.Size), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
@@ -149,9 +149,9 @@ namespace syreMex.PresetEffects {
 				else {
 					over = (Bitmap)image.Clone();
 					if (ho.MultiThread)
-						rect = BlurMT.GaussianBlur(image, range, mask);
+						rect = BlurMT.GaussianBlur(image, range, quality);
 					else
-						rect = Blur.GaussianBlur(image, range, mask);
+						rect = Blur.GaussianBlur(image, range, quality);
 					
 					if (color.X != 100 || color.Y != 100 || color.Z != 100) {
 						BitmapData dat = rect.LockBits(new Rectangle(Point.Empty, rect.Size), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
