@@ -54,7 +54,7 @@ namespace syreMex.PresetEffects
         }
 
         private ITimeline track = null;
-        private FieldInfo enable = null;
+        private FieldInfo enableField = null;
         private object thisEffect = null;
         private IHost ho = null;
         private bool err = false;
@@ -204,10 +204,10 @@ namespace syreMex.PresetEffects
                                 }
                                 else if ("enable".Equals(fis[k].Name))
                                 {
-                                    enable = fis[k];
+                                    enableField = fis[k];
                                 }
 
-                                if (fi != null && enable != null)
+                                if (fi != null && enableField != null)
                                 {
                                     break;
                                 }
@@ -237,8 +237,8 @@ namespace syreMex.PresetEffects
                 {
                     #region エコー処理
                     
-                    bool x = (bool)enable.GetValue(thisEffect);
-                    enable.SetValue(thisEffect, false);
+                    bool x = (bool)enableField.GetValue(thisEffect);
+                    enableField.SetValue(thisEffect, false);
 
                     try
                     {
@@ -315,7 +315,7 @@ namespace syreMex.PresetEffects
                     }
                     finally
                     {
-                        enable.SetValue(thisEffect, x);
+                        enableField.SetValue(thisEffect, x);
                     }
 
                     #endregion

@@ -23,7 +23,7 @@ namespace syreMex.PresetEffects
 	{
 
 		private ITimeline track;
-		private FieldInfo enable;
+		private FieldInfo enableField;
 		private object thisEffect;
 		private IHost ho;
 		bool err;
@@ -186,9 +186,9 @@ namespace syreMex.PresetEffects
 								}
 								else if ("enable".Equals(fis[j2].Name))
 								{
-									enable = fis[j2];
+									enableField = fis[j2];
 								}
-								if (ef != null && enable != null)
+								if (ef != null && enableField != null)
 									break;
 							}
 						}
@@ -207,8 +207,8 @@ namespace syreMex.PresetEffects
 			float pos;
 			if (track != null && en != false)
 			{
-				bool a = (bool)enable.GetValue(thisEffect);
-				enable.SetValue(thisEffect, false);
+				bool a = (bool)enableField.GetValue(thisEffect);
+				enableField.SetValue(thisEffect, false);
 				try
 				{
 					pos = tp.Position - track.MediaPosition;
@@ -471,7 +471,7 @@ namespace syreMex.PresetEffects
 				}
 				finally
 				{
-					enable.SetValue(thisEffect, a);
+					enableField.SetValue(thisEffect, a);
 				}
 			}
 			else
