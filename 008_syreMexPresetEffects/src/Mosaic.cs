@@ -82,11 +82,11 @@ namespace syreMex.PresetEffects
                             int h = row * block;
                             for (int w = 0; w < width; w += block)
                             {
-                                int rr = 0;
-                                int gg = 0;
-                                int bb = 0;
-                                int aa = 0;
-                                int ar = 0;
+                                int alpha = 0;
+                                int red = 0;
+                                int green = 0;
+                                int blue = 0;
+                                int count = 0;
                                 int x;
                                 int y;
                                 int p;
@@ -99,19 +99,19 @@ namespace syreMex.PresetEffects
                                             if ((x = i + w) < width)
                                             {
                                                 p = (y * width + x) * 4;
-                                                aa += src[p];
-                                                bb += src[p + 1];
-                                                gg += src[p + 2];
-                                                rr += src[p + 3];
-                                                ar++;
+                                                blue += src[p];
+                                                green += src[p + 1];
+                                                red += src[p + 2];
+                                                alpha += src[p + 3];
+                                                count++;
                                             }
                                         }
                                     }
                                 }
-                                gg = (int)Math.Round(gg / (double)ar, 0, MidpointRounding.ToEven);
-                                bb = (int)Math.Round(bb / (double)ar, 0, MidpointRounding.ToEven);
-                                aa = (int)Math.Round(aa / (double)ar, 0, MidpointRounding.ToEven);
-                                rr = (int)Math.Round(rr / (double)ar, 0, MidpointRounding.ToEven);
+                                red = (int)Math.Round(red / (double)count, 0, MidpointRounding.ToEven);
+                                green = (int)Math.Round(green / (double)count, 0, MidpointRounding.ToEven);
+                                blue = (int)Math.Round(blue / (double)count, 0, MidpointRounding.ToEven);
+                                alpha = (int)Math.Round(alpha / (double)count, 0, MidpointRounding.ToEven);
                                 for (int j = 0; j < block; j++)
                                 {
                                     if ((y = j + h) < height)
@@ -121,10 +121,10 @@ namespace syreMex.PresetEffects
                                             if ((x = i + w) < width)
                                             {
                                                 p = (y * width + x) * 4;
-                                                dst[p] = (byte)aa;
-                                                dst[p + 1] = (byte)bb;
-                                                dst[p + 2] = (byte)gg;
-                                                dst[p + 3] = (byte)rr;
+                                                dst[p] = (byte)blue;
+                                                dst[p + 1] = (byte)green;
+                                                dst[p + 2] = (byte)red;
+                                                dst[p + 3] = (byte)alpha;
                                             }
                                         }
                                     }
@@ -138,11 +138,11 @@ namespace syreMex.PresetEffects
                     {
                         for (int w = 0; w < width; w += block)
                         {
-                            int rr = 0;
-                            int gg = 0;
-                            int bb = 0;
-                            int aa = 0;
-                            int ar = 0;
+                            int alpha = 0;
+                            int red = 0;
+                            int green = 0;
+                            int blue = 0;
+                            int count = 0;
                             int x;
                             int y;
                             int p;
@@ -155,19 +155,19 @@ namespace syreMex.PresetEffects
                                         if ((x = i + w) < width)
                                         {
                                             p = (y * width + x) * 4;
-                                            aa += src[p];
-                                            bb += src[p + 1];
-                                            gg += src[p + 2];
-                                            rr += src[p + 3];
-                                            ar++;
+                                            blue += src[p];
+                                            green += src[p + 1];
+                                            red += src[p + 2];
+                                            alpha += src[p + 3];
+                                            count++;
                                         }
                                     }
                                 }
                             }
-                            gg = (int)Math.Round(gg / (double)ar, 0, MidpointRounding.ToEven);
-                            bb = (int)Math.Round(bb / (double)ar, 0, MidpointRounding.ToEven);
-                            aa = (int)Math.Round(aa / (double)ar, 0, MidpointRounding.ToEven);
-                            rr = (int)Math.Round(rr / (double)ar, 0, MidpointRounding.ToEven);
+                            red = (int)Math.Round(red / (double)count, 0, MidpointRounding.ToEven);
+                            green = (int)Math.Round(green / (double)count, 0, MidpointRounding.ToEven);
+                            blue = (int)Math.Round(blue / (double)count, 0, MidpointRounding.ToEven);
+                            alpha = (int)Math.Round(alpha / (double)count, 0, MidpointRounding.ToEven);
                             for (int j = 0; j < block; j++)
                             {
                                 if ((y = j + h) < height)
@@ -177,10 +177,10 @@ namespace syreMex.PresetEffects
                                         if ((x = i + w) < width)
                                         {
                                             p = (y * width + x) * 4;
-                                            dst[p] = (byte)aa;
-                                            dst[p + 1] = (byte)bb;
-                                            dst[p + 2] = (byte)gg;
-                                            dst[p + 3] = (byte)rr;
+                                            dst[p] = (byte)blue;
+                                            dst[p + 1] = (byte)green;
+                                            dst[p + 2] = (byte)red;
+                                            dst[p + 3] = (byte)alpha;
                                         }
                                     }
                                 }
