@@ -82,13 +82,13 @@ namespace syreMex._2DUtils {
         /// </summary>
         /// <returns>RGB値を格納したColor型</returns>
         public Color ToRgb() {
-            float min = 0.0f;
+            float max = 0.0f;
             if (this.l > 0.5f) {
-                min = this.l * (1.0f - this.s) + this.s;
+                max = this.l * (1.0f - this.s) + this.s;
             } else {
-                min = this.l * (1.0f + this.s);
+                max = this.l * (1.0f + this.s);
             }
-            float max = 2.0f * this.l - min;
+            float min = 2.0f * this.l - max;
 
             // 彩度が0だったらモノトーン確定
             if (this.s == 0.0f) {
@@ -97,9 +97,9 @@ namespace syreMex._2DUtils {
             }
 
             return Color.FromArgb(
-                this.ToRGBElement(min, max, this.Rotate(this.h + 120)),
-                this.ToRGBElement(min, max, this.h),
-                this.ToRGBElement(min, max, this.Rotate(this.h - 120)));
+                this.ToRGBElement(max, min, this.Rotate(this.h + 120)),
+                this.ToRGBElement(max, min, this.h),
+                this.ToRGBElement(max, min, this.Rotate(this.h - 120)));
         }
 
         /// <summary>
