@@ -128,11 +128,11 @@ namespace syreMex.Plugin.Controls
                             KeyFrame next = this.GetNextKeyFrame(current.Frame);
                             if (next != null)
                             {
-                                RadianProperty prev = (RadianProperty)current.Property, nextp = (RadianProperty)next.Property;
+                                RadianProperty currentp = (RadianProperty)current.Property, nextp = (RadianProperty)next.Property;
                                 // Both ends are flattened to total degrees before interpolating
                                 // and split back afterwards. For example, a result of 585 gives 1
                                 // turn and 225 degrees.
-                                int r = PluginUtils.CalcParameter(current.Frame, prev.Rotate * 360 + prev.Angle, next.Frame, nextp.Rotate * 360 + nextp.Angle, index);
+                                int r = PluginUtils.CalcParameter(current.Frame, currentp.Rotate * 360 + currentp.Angle, next.Frame, nextp.Rotate * 360 + nextp.Angle, index);
                                 return new RadianProperty(n, r / 360, r % 360);
                             }
                             else
