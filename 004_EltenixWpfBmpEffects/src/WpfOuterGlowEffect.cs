@@ -97,7 +97,7 @@ namespace Eltenix.WpfBmpEffects
                 i[property[p].PropertyName] = p;
             }
             bool enabled = ((BooleanProperty)property[i["有効"]]).TypeSafeValue;
-            bool chiralAniso = ((BooleanProperty)property[i["透明部のRGB値をゼロクリア"]]).TypeSafeValue;
+            bool zeroClearTransparentRgb = ((BooleanProperty)property[i["透明部のRGB値をゼロクリア"]]).TypeSafeValue;
             float anchorPointX = ((PointFProperty)property[i["アンカーポイント"]]).X;
             float anchorPointY = ((PointFProperty)property[i["アンカーポイント"]]).Y;
             float scaleX = ((SizeFProperty)property[i["スケール"]]).Width;
@@ -116,7 +116,7 @@ namespace Eltenix.WpfBmpEffects
                 var bitmapData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppPArgb);
                 var pixels = new byte[image.Width * image.Height * 4];
 
-                if (chiralAniso)
+                if (zeroClearTransparentRgb)
                 {
                     Marshal.Copy(bitmapData.Scan0, pixels, 0, pixels.Length);
                     for (int i2 = 0; i2 < pixels.Length; i2 += 4)
