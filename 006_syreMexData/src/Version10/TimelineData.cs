@@ -46,7 +46,7 @@ namespace syreMex.Data.Version10
 
             foreach (string pluginType in data.SpecialData.Keys)
             {
-                dat.Add(pluginType, SomeCast(data.SpecialData[pluginType]));
+                dat.Add(pluginType, ConvertSpecialData(data.SpecialData[pluginType]));
             }
 
             output.SpecialData = dat;
@@ -123,7 +123,7 @@ namespace syreMex.Data.Version10
 
             return output;
         }
-        private static object SomeCast(object data)
+        private static object ConvertSpecialData(object data)
         {
             if (data is TextMaterialData) { return (syreMex.Data.TextMaterialData)(TextMaterialData)data; }
             if (data is ShadowCopyMaterialData) { return (syreMex.Data.ShadowCopyMaterialData)(ShadowCopyMaterialData)data; }

@@ -45,7 +45,7 @@ namespace syreMex.Data.Version6
             {
                 var dic = new Dictionary<string, object>();
 
-                foreach (string item in data.SpecialData.Keys) dic.Add(item, SomeCast(data.SpecialData[item]));
+                foreach (string item in data.SpecialData.Keys) dic.Add(item, ConvertSpecialData(data.SpecialData[item]));
 
                 result.SpecialData = dic;
             }
@@ -124,7 +124,7 @@ namespace syreMex.Data.Version6
             return result;
         }
 
-        private static object SomeCast(object data)
+        private static object ConvertSpecialData(object data)
         {
             if (data is Version6.TextMaterialData)
             {

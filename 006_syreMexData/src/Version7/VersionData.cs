@@ -252,7 +252,7 @@ namespace syreMex.Data.Version7{
 
 			Dictionary<string,object> specialdatas = new Dictionary<string, object>();
 			foreach (var key in data.SpecialData.Keys) {
-				specialdatas.Add(key,SomeCast(data.SpecialData[key]));
+				specialdatas.Add(key,ConvertSpecialData(data.SpecialData[key]));
 			}
 			added.SpecialData = specialdatas;
 
@@ -306,7 +306,7 @@ namespace syreMex.Data.Version7{
 
 			return added;
 		}
-		private static object SomeCast(object data){
+		private static object ConvertSpecialData(object data){
 			if(data is TextMaterialData)
 				return (syreMex.Data.TextMaterialData)(TextMaterialData)data;
 			return data;

@@ -334,7 +334,7 @@ namespace syreMex.Data.Version8 {
             System.Collections.Generic.Dictionary<string, object> sd = new System.Collections.Generic.Dictionary<string, object>();
 
             foreach (string k in data.SpecialData.Keys) {
-                sd.Add(k, SomeCast((data.SpecialData[k])));
+                sd.Add(k, ConvertSpecialData((data.SpecialData[k])));
             }
 
             td.SpecialData = sd;
@@ -387,7 +387,7 @@ namespace syreMex.Data.Version8 {
             return td;
         }
 
-        private static object SomeCast(object data) {
+        private static object ConvertSpecialData(object data) {
             if (data is TextMaterialData) {
                 return (syreMex.Data.TextMaterialData)(TextMaterialData)data;
             }

@@ -38,7 +38,7 @@ namespace syreMex.Data.Version9
             var temp = new Dictionary<string, object>();
             foreach(var key in data.SpecialData.Keys)
             {
-                temp.Add(key, SomeCast(data.SpecialData[key]));
+                temp.Add(key, ConvertSpecialData(data.SpecialData[key]));
             }
             timeline.SpecialData = temp;
 
@@ -89,7 +89,7 @@ namespace syreMex.Data.Version9
             return timeline;
         }
 
-        private static object SomeCast(object data)
+        private static object ConvertSpecialData(object data)
         {
             if (data is TextMaterialData)
             {
