@@ -232,13 +232,13 @@ namespace syreMex.Data.Version10
 		/// </summary>
 		public bool EnableAdvanced;
 
-		public ExpressionData(string main, string method, string usename, string reference, bool enabeleAdvanced)
+		public ExpressionData(string main, string method, string usename, string reference, bool enableAdvanced)
 		{
 			this.Main = main;
 			this.Method = method;
 			this.UsingNamespace = usename;
 			this.Reference = reference;
-			this.EnableAdvanced = enabeleAdvanced;
+			this.EnableAdvanced = enableAdvanced;
 		}
 
 		public static explicit operator Data.ExpressionData(ExpressionData data)
