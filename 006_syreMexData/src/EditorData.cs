@@ -209,17 +209,17 @@ namespace syreMex.Data
 		public string Reference = "";
 		public bool EnableAdvanced;
 
-		public ExpressionData(string main, string method, string usename, string reference, bool enableAdvanced)
-			: this(main, method, usename, reference)
+		public ExpressionData(string main, string method, string usingNamespace, string reference, bool enableAdvanced)
+			: this(main, method, usingNamespace, reference)
 		{
 			EnableAdvanced = enableAdvanced;
 		}
 
-		public ExpressionData(string main, string method, string usename, string reference)
+		public ExpressionData(string main, string method, string usingNamespace, string reference)
 		{
 			Main = main;
 			Method = method;
-			UsingNamespace = usename;
+			UsingNamespace = usingNamespace;
 			Reference = reference;
 		}
 

@@ -232,11 +232,11 @@ namespace syreMex.Data.Version10
 		/// </summary>
 		public bool EnableAdvanced;
 
-		public ExpressionData(string main, string method, string usename, string reference, bool enableAdvanced)
+		public ExpressionData(string main, string method, string usingNamespace, string reference, bool enableAdvanced)
 		{
 			this.Main = main;
 			this.Method = method;
-			this.UsingNamespace = usename;
+			this.UsingNamespace = usingNamespace;
 			this.Reference = reference;
 			this.EnableAdvanced = enableAdvanced;
 		}

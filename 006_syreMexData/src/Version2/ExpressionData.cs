@@ -13,11 +13,11 @@ namespace syreMex.Data.Version2
 
 
 
-        public ExpressionData(string main, string method,string usename, string reference)
+        public ExpressionData(string main, string method,string usingNamespace, string reference)
         {
             Main = main;
             Method = method;
-            UsingNamespace = usename;
+            UsingNamespace = usingNamespace;
             Reference = reference;
         } 
         public static explicit operator syreMex.Data.ExpressionData(ExpressionData data)

@@ -159,13 +159,13 @@ namespace syreMex.Data.Version3
 		/// </summary>
 		/// <param name="main">本文</param>
 		/// <param name="method">メソッド部</param>
-		/// <param name="usename">使用するネームスペース</param>
+		/// <param name="usingNamespace">使用するネームスペース</param>
 		/// <param name="reference">参照アセンブリ</param>
-		public ExpressionData(string main, string method, string usename, string reference)
+		public ExpressionData(string main, string method, string usingNamespace, string reference)
 		{
 			this.Main = main;
 			this.Method = method;
-			this.UsingNamespace = usename;
+			this.UsingNamespace = usingNamespace;
 			this.Reference = reference;
 		}
 

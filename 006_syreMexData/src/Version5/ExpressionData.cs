@@ -10,11 +10,11 @@ namespace syreMex.Data.Version5
         public string UsingNamespace = "";
         public string Reference = "";
 
-        public ExpressionData(string main, string method, string usename, string reference)
+        public ExpressionData(string main, string method, string usingNamespace, string reference)
         {
             this.Main = main;
             this.Method = method;
-            this.UsingNamespace = usename;
+            this.UsingNamespace = usingNamespace;
             this.Reference = reference;
         }
 

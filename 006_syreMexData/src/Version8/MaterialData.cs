@@ -12,12 +12,12 @@ namespace syreMex.Data.Version8
         public string Reference = "";
 
         public ExpressionData(string main,
-            string method, string usename,
+            string method, string usingNamespace,
             string reference)
         {
             this.Main = main;
             this.Method = method;
-            this.UsingNamespace = usename;
+            this.UsingNamespace = usingNamespace;
             this.Reference = reference;
         }
 
