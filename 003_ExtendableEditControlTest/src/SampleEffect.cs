@@ -122,7 +122,7 @@ namespace ExtendableEditControlTest
 
 		#endregion
 
-		#region IViolateAudioEffect メンバ
+		#region IEffect メンバ
 
 		public byte[] ProcessingAudio(byte[] audio, IEffectProperty[] property)
 		{
@@ -131,7 +131,7 @@ namespace ExtendableEditControlTest
 
 		#endregion
 
-		#region IViolateImageEffect メンバ
+		#region IEffect メンバ
 
         public Bitmap ProcessingImage(Bitmap image, IEffectProperty[] property)
         {
