@@ -112,9 +112,9 @@ namespace syreMex.PresetEffects
                 {
                     bi = (y * bwidth + x) * 4;
                     ti = (y * twidth + x) * 4;
-                    bbuf[bi] = (byte)((bbuf[bi] / 255.0) * ((tbuf[ti] / 255.0) * b) * 255);
-                    bbuf[bi + 1] = (byte)((bbuf[bi + 1] / 255.0) * ((tbuf[ti + 1] / 255.0) * b) * 255);
-                    bbuf[bi + 2] = (byte)((bbuf[bi + 2] / 255.0) * ((tbuf[ti + 2] / 255.0) * b) * 255);
+                    bbuf[bi] = (byte)((bbuf[bi] / 255.0) * (1 - (1 - tbuf[ti] / 255.0) * b) * 255);
+                    bbuf[bi + 1] = (byte)((bbuf[bi + 1] / 255.0) * (1 - (1 - tbuf[ti + 1] / 255.0) * b) * 255);
+                    bbuf[bi + 2] = (byte)((bbuf[bi + 2] / 255.0) * (1 - (1 - tbuf[ti + 2] / 255.0) * b) * 255);
                 }
 
             Marshal.Copy(bbuf, 0, bmpData.Scan0, bbuf.Length);
@@ -180,7 +180,7 @@ namespace syreMex.PresetEffects
                     for (int c = 0; c < 3; c++)
                     {
                         bColor = bbuf[bi + c] / 255.0;
-                        tColor = (tbuf[ti + c] / 255.0) * b;
+                        tColor = 0.5 + (tbuf[ti + c] / 255.0 - 0.5) * b;
 
                         if (bColor < 0.5)
                             bbuf[bi + c] = (byte)(2 * bColor * tColor * 255);
@@ -220,7 +220,7 @@ namespace syreMex.PresetEffects
                     for (int c = 0; c < 3; c++)
                     {
                         bColor = bbuf[bi + c] / 255.0;
-                        tColor = (tbuf[ti + c] / 255.0) * b;
+                        tColor = 0.5 + (tbuf[ti + c] / 255.0 - 0.5) * b;
 
                         if (tColor < 0.5)
                             bbuf[bi + c] = (byte)(2 * bColor * tColor * 255);
@@ -260,7 +260,7 @@ namespace syreMex.PresetEffects
                     for (int c = 0; c < 3; c++)
                     {
                         bColor = bbuf[bi + c] / 255.0;
-                        tColor = (tbuf[ti + c] / 255.0) * b;
+                        tColor = 0.5 + (tbuf[ti + c] / 255.0 - 0.5) * b;
 
                         if (tColor < 0.5)
                             bbuf[bi + c] = (byte)(Math.Pow(bColor, (2 * (1 - tColor))) * 255);
@@ -300,7 +300,7 @@ namespace syreMex.PresetEffects
                     for (int c = 0; c < 3; c++)
                     {
                         bColor = bbuf[bi + c] / 255.0;
-                        tColor = (tbuf[ti + c] / 255.0) * b;
+                        tColor = 0.5 + (tbuf[ti + c] / 255.0 - 0.5) * b;
 
                         if (tColor < 0.5)
                         {
@@ -352,7 +352,7 @@ namespace syreMex.PresetEffects
                     for (int c = 0; c < 3; c++)
                     {
                         bColor = bbuf[bi + c] / 255.0;
-                        tColor = (tbuf[ti + c] / 255.0) * b;
+                        tColor = 0.5 + (tbuf[ti + c] / 255.0 - 0.5) * b;
 
                         if (tColor < 0.5)
                         {
@@ -404,7 +404,7 @@ namespace syreMex.PresetEffects
                     for (int c = 0; c < 3; c++)
                     {
                         bColor = bbuf[bi + c] / 255.0;
-                        tColor = (tbuf[ti + c] / 255.0) * b;
+                        tColor = 0.5 + (tbuf[ti + c] / 255.0 - 0.5) * b;
 
                         if (tColor < 0.5)
                         {
@@ -531,7 +531,7 @@ namespace syreMex.PresetEffects
                     for (int c = 0; c < 3; c++)
                     {
                         bColor = bbuf[bi + c] / 255.0;
-                        tColor = (tbuf[ti + c] / 255.0) * b;
+                        tColor = 1 - (1 - tbuf[ti + c] / 255.0) * b;
 
                         if (tColor + bColor < 1) bbuf[bi + c] = 0;
                         else if (tColor > 0) bbuf[bi + c] = (byte)((1 - ((1 - bColor) / tColor)) * 255);
@@ -570,7 +570,7 @@ namespace syreMex.PresetEffects
                     for (int c = 0; c < 3; c++)
                     {
                         bColor = bbuf[bi + c] / 255.0;
-                        tColor = (tbuf[ti + c] / 255.0) * b;
+                        tColor = 1 - (1 - tbuf[ti + c] / 255.0) * b;
 
                         if (tColor + bColor < 1) bbuf[bi + c] = 0;
                         else bbuf[bi + c] = (byte)(((tColor + bColor) - 1) * 255);

@@ -125,9 +125,9 @@ namespace syreMex.PresetEffects
                 {
                     int backIdx = (h * backW + w) * 4;
                     int topIdx = (h * topW + w) * 4;
-                    result[backIdx + 0] = (byte)((result[backIdx + 0] / 255d * (dtop[topIdx + 0] / 255d * d)) * 255);
-                    result[backIdx + 1] = (byte)((result[backIdx + 1] / 255d * (dtop[topIdx + 1] / 255d * d)) * 255);
-                    result[backIdx + 2] = (byte)((result[backIdx + 2] / 255d * (dtop[topIdx + 2] / 255d * d)) * 255);
+                    result[backIdx + 0] = (byte)((result[backIdx + 0] / 255d * (1 - (1 - dtop[topIdx + 0] / 255d) * d)) * 255);
+                    result[backIdx + 1] = (byte)((result[backIdx + 1] / 255d * (1 - (1 - dtop[topIdx + 1] / 255d) * d)) * 255);
+                    result[backIdx + 2] = (byte)((result[backIdx + 2] / 255d * (1 - (1 - dtop[topIdx + 2] / 255d) * d)) * 255);
                 }
             });
 
@@ -202,7 +202,7 @@ namespace syreMex.PresetEffects
                     for (int i = 0; i < 3; i++)
                     {
                         double back_ = result[backIdx + i] / 255d;
-                        double top_ = dtop[topIdx + i] / 255d * d;
+                        double top_ = 0.5 + (dtop[topIdx + i] / 255d - 0.5) * d;
                         if (back_ < 0.5)
                             result[backIdx + i] = (byte)(2 * back_ * top_ * 255);
                         else
@@ -245,7 +245,7 @@ namespace syreMex.PresetEffects
                     for (int i = 0; i < 3; i++)
                     {
                         double back_ = result[backIdx + i] / 255d;
-                        double top_ = dtop[topIdx + i] / 255d * d;
+                        double top_ = 0.5 + (dtop[topIdx + i] / 255d - 0.5) * d;
                         if (top_ < 0.5)
                             result[backIdx + i] = (byte)(2 * back_ * top_ * 255);
                         else
@@ -288,7 +288,7 @@ namespace syreMex.PresetEffects
                     for (int i = 0; i < 3; i++)
                     {
                         double back_ = result[backIdx + i] / 255d;
-                        double top_ = dtop[topIdx + i] / 255d * d;
+                        double top_ = 0.5 + (dtop[topIdx + i] / 255d - 0.5) * d;
                         if (top_ < 0.5)
                             result[backIdx + i] = (byte)(Math.Pow(back_, 2 * (1 - top_)) * 255);
                         else
@@ -331,7 +331,7 @@ namespace syreMex.PresetEffects
                     for (int i = 0; i < 3; i++)
                     {
                         double back_ = result[backIdx + i] / 255d;
-                        double top_ = dtop[topIdx + i] / 255d * d;
+                        double top_ = 0.5 + (dtop[topIdx + i] / 255d - 0.5) * d;
                         if (top_ < 0.5)
                         {
                             top_ *= 2;
@@ -386,7 +386,7 @@ namespace syreMex.PresetEffects
                     for (int i = 0; i < 3; i++)
                     {
                         double back_ = result[backIdx + i] / 255d;
-                        double top_ = dtop[topIdx + i] / 255d * d;
+                        double top_ = 0.5 + (dtop[topIdx + i] / 255d - 0.5) * d;
                         if (top_ < 0.5)
                         {
                             top_ *= 2;
@@ -441,7 +441,7 @@ namespace syreMex.PresetEffects
                     for (int i = 0; i < 3; i++)
                     {
                         double back_ = result[backIdx + i] / 255d;
-                        double top_ = dtop[topIdx + i] / 255d * d;
+                        double top_ = 0.5 + (dtop[topIdx + i] / 255d - 0.5) * d;
                         if (top_ < 0.5)
                         {
                             top_ *= 2;
@@ -579,7 +579,7 @@ namespace syreMex.PresetEffects
                     for (int i = 0; i < 3; i++)
                     {
                         double back_ = result[backIdx + i] / 255d;
-                        double top_ = dtop[topIdx + i] / 255d * d;
+                        double top_ = 1 - (1 - dtop[topIdx + i] / 255d) * d;
                         if (top_ + back_ < 1)
                             result[backIdx + i] = (0);
                         else if (top_ > 0)
@@ -624,7 +624,7 @@ namespace syreMex.PresetEffects
                     for (int i = 0; i < 3; i++)
                     {
                         double back_ = result[backIdx + i] / 255d;
-                        double top_ = dtop[topIdx + i] / 255d * d;
+                        double top_ = 1 - (1 - dtop[topIdx + i] / 255d) * d;
                         if (top_ + back_ < 1)
                             result[backIdx + i] = 0;
                         else

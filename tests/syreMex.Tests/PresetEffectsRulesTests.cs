@@ -95,6 +95,24 @@ namespace syreMex.Tests
 				Same(i => BitmapBlend.Blend(i, top1, mode, 60), i => BitmapBlendMT.Blend(i, top2, mode, 60));
 		}
 
+		// 乗算、ライト系、焼き込み系もブレンド 0 では back のまま(上の色を黒ではなく中立の色へ寄せる)
+		[Theory]
+		[InlineData(3)] [InlineData(5)] [InlineData(6)] [InlineData(7)] [InlineData(8)] [InlineData(9)]
+		[InlineData(10)] [InlineData(13)] [InlineData(14)]
+		public void BlendAtZeroLeavesTheBackImage(int mode)
+		{
+			using (Bitmap top = Make(2))
+			using (Bitmap single = BitmapBlend.Blend(Make(1), top, mode, 0))
+			using (Bitmap multi = BitmapBlendMT.Blend(Make(1), top, mode, 0))
+			using (Bitmap back = Make(1))
+			{
+				byte[] expected = Bytes(back);
+				foreach (byte[] actual in new[] { Bytes(single), Bytes(multi) })
+					for (int i = 0; i < expected.Length; i++)
+						Assert.InRange(actual[i], Math.Max(expected[i] - 1, 0), expected[i]);
+			}
+		}
+
 		[Theory]
 		[InlineData(0, "Normal")] [InlineData(1, "Add")] [InlineData(2, "Subtract")] [InlineData(3, "Multiply")]
 		[InlineData(4, "Screen")] [InlineData(5, "Overlay")] [InlineData(6, "HardLight")] [InlineData(7, "SoftLight")]
