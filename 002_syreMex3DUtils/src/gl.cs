@@ -260,11 +260,13 @@ namespace syreMex._3DUtils
 				);
 
 		[SuppressUnmanagedCodeSecurity]
-		[DllImport("opengl32.dll",SetLastError=true,EntryPoint="glTexImage2D")]
+		[DllImport("opengl32.dll",SetLastError=true,EntryPoint="glCopyTexImage2D")]
 		public static extern void CopyTexImage2D(
 			GLFlags target,  // target texture
 			GLint level,    // level-of-detail number
 			GLint components,       // number of color components
+			GLint x,        // left-upper x of copy region
+			GLint y,        // left-upper y of copy region
 			GLsizei width,  // width of texture
 			GLsizei height, // height of texture
 			GLint border    // width of border

@@ -113,6 +113,32 @@ namespace syreMex.Tests
 			}
 		}
 
+		// CopyTexImage2D は描いた画面をテクスチャに写す。背景を消して貼ると写した色が出る
+		[Fact]
+		public void CopyTexImage2DCopiesTheDrawnPicture()
+		{
+			using (RenderingContext rc = new RenderingContext(new Size(32, 32)))
+			{
+				rc.SetCurrent();
+				Identity();
+				gl.ClearColor(200 / 255f, 100 / 255f, 50 / 255f, 1);
+				gl.Clear(GLFlags.ColorBufferBit);
+				using (Texture texture = new Texture())
+				{
+					texture.BindTexture();
+					gl.TexParameter(GLFlags.GL_TEXTURE_2D, GLFlags.GL_TEXTURE_MIN_FILTER, GLFlags.GL_LINEAR);
+					gl.CopyTexImage2D(GLFlags.GL_TEXTURE_2D, 0, (int)GLFlags.GL_RGBA, 0, 0, 32, 32, 0);
+					gl.ClearColor(0, 0, 0, 1);
+					gl.Clear(GLFlags.ColorBufferBit);
+					gl.Color3d(1, 1, 1);
+					gl.Enable(GLFlags.GL_TEXTURE_2D);
+					Quad();
+					Assert.Equal(Color.FromArgb(200, 100, 50).ToArgb(), Pixel(rc, 16, 16).ToArgb());
+				}
+				rc.SetNullCurrent();
+			}
+		}
+
 		// 変換は呼んだ順に後から適用される。GetMatrix は OpenGL の列優先の並び
 		[Fact]
 		public void Matrix4DTransformsInCallOrder()
