@@ -1818,6 +1818,7 @@ namespace syreMex.Data
 		{
 			BinaryFormatter formatter = new BinaryFormatter();
 			formatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
+			formatter.Binder = new ProjectBinder();
 
 			try
 			{
@@ -1862,6 +1863,42 @@ namespace syreMex.Data
 			{
 				MessageBox.Show("読み込みに失敗しました。\r\n" + e.Message, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return null;
+			}
+		}
+
+		/// <summary>
+		/// プロジェクト・ファイルが持つ型(このデータ、SDK とプラグインの型、その配列と List・Dictionary、
+		/// System.Drawing の構造体、プリミティブと列挙型)だけを読み込み、ほかの型は例外にします。
+		/// </summary>
+		sealed class ProjectBinder : System.Runtime.Serialization.SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName, FindAssembly, null, true);
+				if (!Allowed(type))
+					throw new System.Runtime.Serialization.SerializationException("プロジェクト・ファイルにない型です: " + type.FullName);
+				return type;
+			}
+
+			static System.Reflection.Assembly FindAssembly(System.Reflection.AssemblyName name)
+			{
+				return AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name.Name) ?? System.Reflection.Assembly.Load(name);
+			}
+
+			static bool Allowed(Type type)
+			{
+				if (type.IsArray)
+					return Allowed(type.GetElementType());
+				if (type.IsGenericType && !type.IsGenericTypeDefinition)
+					return Allowed(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(Allowed);
+				if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(object))
+					return true;
+				if (type.Assembly == typeof(Color).Assembly)
+					return type.IsValueType;
+				if (type.Assembly == typeof(object).Assembly)
+					return type == typeof(List<>) || type == typeof(Dictionary<,>) || type == typeof(KeyValuePair<,>) || type.Name.EndsWith("EqualityComparer`1");
+				string sdk = typeof(KeyFrame).Assembly.GetName().Name;
+				return type.Assembly.GetName().Name == sdk || type.Assembly.GetReferencedAssemblies().Any(a => a.Name == sdk);
 			}
 		}
 	}

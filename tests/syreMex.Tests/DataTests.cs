@@ -128,14 +128,19 @@ namespace syreMex.Tests
 			}
 		}
 
+		// プロジェクト・ファイルにない型 (ここでは System.Version) を持つファイルも読み込まない
 		[Fact]
-		public void LoadGivesNullForMissingJunkAndUnknownVersion()
+		public void LoadGivesNullForMissingJunkUnknownVersionAndForeignTypes()
 		{
 			Assert.Null(LoadClosingMessage(path + ".missing"));
 			File.WriteAllText(path, "no project");
 			Assert.Null(LoadClosingMessage(path));
 			WriteBox(path, 11, (syreMex.Data.Version10.ProjectData)MakeProject());
 			Assert.Null(DataController.Load(path));
+			ProjectData foreign = MakeProject();
+			foreign.Compositions[0].Timelines[0].SpecialData["version"] = new Version(1, 2);
+			DataController.Save(path, foreign);
+			Assert.Null(LoadClosingMessage(path));
 		}
 	}
 }
